@@ -1,0 +1,20 @@
+using Microsoft.IdentityModel.Tokens;
+using FenreVel.Model;
+using System;
+using System.Collections.Generic;
+using FenreVel.Common;
+
+namespace FenreVel.Authentication
+{
+    /// <summary>
+    /// Issues, checks and revokes sign-in tokens. Expiry and result flags come back through out
+    /// parameters.
+    /// </summary>
+    public interface ITokenHelper
+    {
+        string GenerateToken(UserClaimModel user, TokenType _tokenType, out DateTime ValidTo);
+        SecurityToken ValidateToken(string token, out int LifetimeExpirtedFlag);
+        AuthClaimModel ValidateAndGetTokenClaims(string token, out bool RefreshedAccessTokenRecieved);
+        void InvalidateUserLogin(List<Guid> UserIds);
+    }
+}

@@ -1,0 +1,20 @@
+using Microsoft.AspNetCore.Mvc;
+using System;
+using System.Linq;
+using FenreVel.Common;
+using System.Web;
+using FenreVel.Model;
+
+namespace FenreVel.Controllers
+{
+    public class BaseController : ControllerBase
+    {
+        public string GetClaimByClaimType(ClaimType claimType)
+        {
+            var userClaimModel = (AuthClaimModel)HttpContext.Items["userclaimmodel"];
+            var claims = userClaimModel.claims;
+            var singleOrDefault = claims.Where(c => c.Type == claimType.ToString()).Select(v => v.Value).First().ToString();
+            return singleOrDefault;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using Microsoft.AspNetCore.Mvc;
+
+namespace FenreVel.Controllers
+{
+    [ApiController]
+    [Route("api/[controller]")]
+    public class BatchController : BaseController
+    {
+    }
+}

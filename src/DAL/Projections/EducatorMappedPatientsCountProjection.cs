@@ -1,0 +1,13 @@
+using System;
+
+namespace FenreVel.DAL.Projections
+{
+    /// <summary>
+    /// Number of patients mapped to one educator.
+    /// </summary>
+    public class EducatorMappedPatientsCountProjection
+    {
+        public Guid? UserId { get; set; }
+        public int Count { get; set; }
+    }
+}

@@ -1,0 +1,91 @@
+using FenreVel.Common;
+using FenreVel.DAL.DBContext;
+using FenreVel.DAL.Entites;
+using FenreVel.DAL.IRepositories;
+using FenreVel.DAL.Projections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace FenreVel.DAL.Repositories.Repositories
+{
+    public class UserProfileRepository : Repository<UserProfile, EvmebexDbContext>, IUserProfileRepository
+    {
+        public UserProfileRepository(EvmebexDbContext context) : base(context)
+        { }
+
+        #region general repository methods
+        /// <summary>
+        /// Returns the highest UserPublicId across all profiles, or 0 when there are none, so a
+        /// caller adding one gets 1 for the first user.
+        /// </summary>
+        public async Task<long> GetMaxUserPublicId()
+        {
+            long retVal = 0;
+            // Loads every profile into memory before ordering, so the cost grows with the whole
+            // table.
+            var objs = await GetAllAsync();
+            if (objs != null && objs.Count > 0)
+                retVal = objs.OrderByDescending(u => u.UserPublicId).First().UserPublicId;
+            return retVal;
+        }
+        #endregion
+
+        #region visitor specific methods
+        public IEnumerable<VisitorModelProjection> GetVisitors()
+        {
+            // Matches UserType against the enum's hash code, which for an enum is its underlying
+            // integer value.
+            var t1 = evmebexDbContext.UserProfile.Where(p => p.UserType == UserTypeEnum.Visitor.GetHashCode())
+                .Select(p => new { p.UserId, p.Salutation, p.FirstName, p.MiddleName, p.LastName, PhoneNo = p.PhoneNo.Trim(), p.Email, p.IsActive });
+
+            var t2 = evmebexDbContext.VistorPatientMap.Select(q => new { q.PatientId, q.VisitorId });
+
+            // An inner join, so a visitor with no mapping is left out and a visitor mapped to
+            // several patients appears once per patient.
+            var t3 = t1.Join(t2, v => v.UserId, vp => vp.VisitorId, (v, vp) => new
+            {
+                v.UserId,
+                vp.PatientId,
+                v.Salutation,
+                v.FirstName,
+                v.MiddleName,
+                v.LastName,
+                v.PhoneNo,
+                v.Email,
+                v.IsActive
+            });
+
+            // Joins back to UserProfile to pick up the patient's name; a mapping whose patient has
+            // no profile row is dropped.
+            var t4 = t3.Join(evmebexDbContext.UserProfile,
+                x => x.PatientId,
+                y => y.UserId,
+                (x, y) => new VisitorModelProjection
+                {
+                    VisitorId = x.UserId,
+                    PatientId = x.PatientId,
+
+                    Salutation = x.Salutation,
+                    FirstName = x.FirstName,
+                    MiddleName = x.MiddleName,
+                    LastName = x.LastName,
+
+                    PatientSalutation = y.Salutation,
+                    PatientFirstName = y.FirstName,
+                    PatientMiddleName = y.MiddleName,
+                    PatientLastName = y.LastName,
+
+                    PhoneNo = x.PhoneNo,
+                    Email = x.Email,
+                    IsActive = x.IsActive
+                });
+
+            // Returned as a deferred query, so it runs each time the result is enumerated and
+            // needs the context to still be alive.
+            return t4;
+        }
+
+        #endregion
+    }
+}
