@@ -1,3 +1,4 @@
+using System;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.Hosting;
 
@@ -12,6 +13,8 @@ namespace FenreVel
 
         public static IHostBuilder CreateHostBuilder(string[] args)
         {
+            // DateTime values are stored as timestamp without time zone, whatever their Kind.
+            AppContext.SetSwitch("Npgsql.EnableLegacyTimestampBehavior", true);
             // The default builder loads appsettings, environment variables and command-line
             // arguments into IConfiguration.
             return Host.CreateDefaultBuilder(args).ConfigureWebHostDefaults(webBuilder =>

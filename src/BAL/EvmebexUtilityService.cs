@@ -189,7 +189,8 @@ namespace FenreVel.BAL
             {
                 _logger.LogDebug("Email Sent process started - for mailid : " + to);
                 string apiKey = _Configuration.GetValue<string>("MailSetting:sendgridapikey");
-                var client = new SendGridClient(apiKey);
+                // MailSetting:sendgridhost points the client at another mail host; unset, SendGrid's own.
+                var client = new SendGridClient(apiKey, _Configuration.GetValue<string>("MailSetting:sendgridhost"));
                 var from = new EmailAddress(_Configuration.GetValue<string>("MailSetting:mailid"));
                 var mailTo = new EmailAddress(to);
                 var plainTextContent = string.Empty;

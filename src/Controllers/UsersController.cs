@@ -1,12 +1,8 @@
 using AutoMapper;
 using FenreVel.BAL.IService;
-using FenreVel.BAL.Service;
 using FenreVel.Common;
-using FenreVel.DAL.IRepository;
 using FenreVel.Filters;
 using FenreVel.Model;
-using FenreVel.Resources;
-using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Localization;

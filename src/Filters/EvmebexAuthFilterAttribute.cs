@@ -60,7 +60,7 @@ namespace FenreVel.Filters
     /// </summary>
     public class AuthorizeAttribute : TypeFilterAttribute
     {
-        public AuthorizeAttribute(string roles) : base(typeof(EvmebexAuthFilterAttribute))
+        public AuthorizeAttribute(string roles = "") : base(typeof(EvmebexAuthFilterAttribute))
         {
              Arguments = new object[] { roles };
         }

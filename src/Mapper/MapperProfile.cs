@@ -74,7 +74,7 @@ namespace FenreVel.Mapper
                      opts => { opts.MapFrom(source => source.SurgeryDate.ToString("dd-MM-yyyy")); })
               ;
 
-            CreateMap<CodeType, CodeTypesModel>();
+            CreateMap<DAL.Entites.CodeType, CodeTypesModel>();
             CreateMap<CodeValue, CodeValuesModel>();
             CreateMap<AppGlobalSettings, AppGlobalSettingsModels>();
 

@@ -1,4 +1,3 @@
-using FenreVel.BAL.Util;
 using FenreVel.BAL.IService;
 using FenreVel.NotificationHubs;
 using Microsoft.Extensions.Configuration;

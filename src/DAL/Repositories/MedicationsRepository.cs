@@ -1,7 +1,6 @@
 using FenreVel.DAL.DBContext;
 using FenreVel.DAL.Entites;
 using FenreVel.DAL.IRepositories;
-using FenreVel.Model.Medications;
 
 namespace FenreVel.DAL.Repositories
 {

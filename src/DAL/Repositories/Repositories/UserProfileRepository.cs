@@ -3,6 +3,7 @@ using FenreVel.DAL.DBContext;
 using FenreVel.DAL.Entites;
 using FenreVel.DAL.IRepositories;
 using FenreVel.DAL.Projections;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -86,6 +87,38 @@ namespace FenreVel.DAL.Repositories.Repositories
             return t4;
         }
 
+        #endregion
+
+        #region report methods
+        public IEnumerable<EducatorMappedPatientsCountProjection> GetMappedPatientCountForEducators()
+        {
+            return evmebexDbContext.SubscriptionDtls.Where(s => s.IsLatest == true && s.PatientId != null)
+                .GroupBy(s => s.EducatorId)
+                .Select(g => new EducatorMappedPatientsCountProjection { UserId = g.Key, Count = g.Count() })
+                .ToList();
+        }
+
+        public IEnumerable<DashboardReportProjection> GetDashboardReport(int utype, Guid uid)
+        {
+            var subscriptions = evmebexDbContext.SubscriptionDtls.Where(s => s.IsLatest == true && s.PatientId != null
+                && (s.State == SubscriptionStatus.Activated.GetHashCode() || s.State == SubscriptionStatus.Renewed.GetHashCode()));
+            if (utype == UserTypeEnum.Doctor.GetHashCode())
+            {
+                Guid doctorId = EvmebexCommonUtility.GetImpersonatedDoctorId(uid);
+                subscriptions = subscriptions.Where(s => s.DoctorId == doctorId);
+            }
+            else if (utype == UserTypeEnum.Educator.GetHashCode())
+            {
+                subscriptions = subscriptions.Where(s => s.EducatorId == uid);
+            }
+            else
+            {
+                subscriptions = subscriptions.Where(s => s.PatientId == uid);
+            }
+            var patientIds = subscriptions.Select(s => s.PatientId.Value).Distinct().ToList();
+            var visitorCount = evmebexDbContext.VistorPatientMap.Count(v => patientIds.Contains(v.PatientId));
+            return new List<DashboardReportProjection> { new DashboardReportProjection { PatientCount = patientIds.Count, VisitorCount = visitorCount } };
+        }
         #endregion
     }
 }
