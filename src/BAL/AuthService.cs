@@ -255,7 +255,6 @@ namespace FenreVel.BAL
                 {
                     var user = await _userProfileRepository.GetSingleAysnc(u => u.UserId == userId);
                     string key = userId + new FileInfo(file.FileName).Extension;
-                    memoryStream.Position = 0;
                     await _evmebexUtilityService.UploadFileS3Async(memoryStream, bucketName, key);
 
                     user.ProfilePhotoUrl = key;
