@@ -18,6 +18,7 @@ using FenreVel.BAL;
 using FenreVel.BAL.IService;
 using FenreVel.DAL.Repositories.Repositories;
 using FenreVel.DAL.Repositories;
+using FenreVel.TimerServices;
 
 namespace FenreVel
 {
@@ -97,6 +98,9 @@ namespace FenreVel
             // A singleton, so the token cache keeps its contents across requests.
             services.AddSingleton<ITokencache, Tokencache>();
             services.AddTransient<ITermsConditionMstRepository, TermsConditionMstRepository>();
+            services.AddHostedService<Notificationscheduler>();
+            services.AddHostedService<UserSubscriptionCronScheduler>();
+            services.AddHostedService<PaymentReconcilationScheduler>();
         }
 
         // This method gets called by the runtime. Use this method to configure the HTTP request pipeline.

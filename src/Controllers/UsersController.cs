@@ -119,6 +119,36 @@ namespace FenreVel.Controllers
         }
 
         [Authorize(roles: "Admin,Assistant")]
+        [HttpPost("v1/UpdatePatientStatus")]
+        public async Task<ServiceResponse<bool>> UpdatePatientStatus([FromBody] UserStatusModel _userStatusModel)
+        {
+            ServiceResponse<bool> serviceResponse = new ServiceResponse<bool>();
+            try
+            {
+                Guid currentUser = Guid.Parse(GetClaimByClaimType(ClaimType.UserId));
+                bool hasUpdated;
+                hasUpdated = await _UserService.UpdatePatientStatus(_userStatusModel, currentUser);
+                serviceResponse.result = hasUpdated;
+                serviceResponse.apiResponseStatus = APIResponseStatus.Success;
+            }
+            catch (Exception ex)
+            {
+                if (ex.Message == "Record not found to update")
+                {
+                    serviceResponse.ErrorMessage = ex.Message;
+                }
+                else
+                {
+                    serviceResponse.ErrorMessage = "Error_In_Update";
+                }
+                serviceResponse.apiResponseStatus = APIResponseStatus.Error;
+                _logger.LogError(ex, ex.Message);
+
+            }
+            return serviceResponse;
+        }
+
+        [Authorize(roles: "Admin,Assistant")]
         [HttpPost("v1/UpdatePatientCriticalityStatus")]
         public async Task<ServiceResponse<bool>> UpdatePatientCriticalityStatus([FromBody] UserStatusModel _userStatusModel)
         {

@@ -204,6 +204,29 @@ namespace FenreVel.Tests
             return user;
         }
 
+        public static object CaseHistory(User patient)
+        {
+            return new
+            {
+                PatientId = patient.Id,
+                DOB = "17-05-1990",
+                Gender = (int)GenderEnum.Male,
+                FamilyHistoryIds = new[] { (int)FamilyHistoryCTEnum.Diabetes },
+                AddictionIds = new[] { (int)AddictionCTEnum.Smoking },
+                MedicalHistory = new[] { new { DiseaseType = (int)MedicalHistoryCTEnum.Diabetes, FromDate = "01-01-2015", ToDate = "01-01-2025" } },
+                Medications = new[] { new { MedicationName = "Metformin", Doses = "500mg", StartDate = "02-01-2015" } },
+                SurgeryDetails = new[] { new { SurgeryName = "Appendix", SurgeryDate = "03-03-2010" } },
+                HeightInMeter = 1.75,
+                WeightInKgs = 80,
+                DepressionLog = "{\"score\":2}"
+            };
+        }
+
+        public async Task<Reply> DailyLog(User patient, int logType, string details, string logDate = "10-12-2026")
+        {
+            return await Post("api/Patient/v1/DailyLog", new { PatientId = patient.Id, LogDate = logDate, LogTime = "08:30", LogType = logType, Details = details }, patient.Token);
+        }
+
         public T Db<T>(Func<EvmebexDbContext, T> query)
         {
             using var scope = Services.CreateScope();
