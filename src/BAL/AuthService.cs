@@ -189,7 +189,7 @@ namespace FenreVel.BAL
                 var visitorPatientMap = await _vistorPatientMapRepository.GetSingleAysnc(v => v.VisitorId == user.UserId);
                 loginReturn.PatientUserId = visitorPatientMap?.PatientId.ToString();
             }
-            var latestTerms = _termsConditionMstRepository.GetAllByCondition(t => true).OrderByDescending(t => t.Id).FirstOrDefault();
+            var latestTerms = LatestTerms();
             loginReturn.IsTermsConditionNeedToAgree = latestTerms != null && latestTerms.Version != user.TermConditionVersion;
             loginReturn.IsSuperAdmin = user.UserId == Guid.Parse(AppConstants.Super_Admin_User_GUID);
             loginReturn.ProfilePhotoUrl = user.ProfilePhotoUrl != null
@@ -278,7 +278,7 @@ namespace FenreVel.BAL
         public async Task<bool> AcceptTermsCondition(Guid userid)
         {
             var user = await _userProfileRepository.GetSingleAysnc(u => u.UserId == userid);
-            var latestTerms = _termsConditionMstRepository.GetAllByCondition(t => true).OrderByDescending(t => t.Id).FirstOrDefault();
+            var latestTerms = LatestTerms();
             if (user == null || latestTerms == null)
             {
                 throw new Exception(ErrorMessages.Record_not_found_to_update);
@@ -530,6 +530,11 @@ namespace FenreVel.BAL
         }
 
         #endregion Subscriptions and payments
+
+        private TermsConditionMst LatestTerms()
+        {
+            return _termsConditionMstRepository.GetAllByCondition(t => true).OrderByDescending(t => t.Id).FirstOrDefault();
+        }
 
         private RazorpayClient GatewayClient()
         {

@@ -67,24 +67,30 @@ namespace FenreVel.DAL.Repositories
             var subscriptions = evmebexDbContext.SubscriptionDtls.Where(condition).ToList();
             var users = GetParties(subscriptions);
 
-            return subscriptions.Select(s => new SubscriptionDtlsProjection
+            return subscriptions.Select(s =>
             {
-                SubscriptionId = s.SubscriptionId,
-                SubsCode = s.SubsCode,
-                DoctorId = s.DoctorId,
-                EducatorId = s.EducatorId,
-                PatientId = s.PatientId,
-                DoctorName = Name(Find(users, s.DoctorId)),
-                EducatorName = Name(Find(users, s.EducatorId)),
-                PatientName = Name(Find(users, s.PatientId)),
-                DoctorPublicId = Find(users, s.DoctorId)?.UserPublicId.ToString(),
-                EducatorPublicId = Find(users, s.EducatorId)?.UserPublicId.ToString(),
-                PatientPublicId = Find(users, s.PatientId)?.UserPublicId.ToString(),
-                StartDate = s.StartDate,
-                EndDate = s.EndDate,
-                State = s.State,
-                SubsAmount = s.SubsAmount,
-                SubsDays = s.SubsDays
+                var doctor = Find(users, s.DoctorId);
+                var educator = Find(users, s.EducatorId);
+                var patient = Find(users, s.PatientId);
+                return new SubscriptionDtlsProjection
+                {
+                    SubscriptionId = s.SubscriptionId,
+                    SubsCode = s.SubsCode,
+                    DoctorId = s.DoctorId,
+                    EducatorId = s.EducatorId,
+                    PatientId = s.PatientId,
+                    DoctorName = Name(doctor),
+                    EducatorName = Name(educator),
+                    PatientName = Name(patient),
+                    DoctorPublicId = doctor?.UserPublicId.ToString(),
+                    EducatorPublicId = educator?.UserPublicId.ToString(),
+                    PatientPublicId = patient?.UserPublicId.ToString(),
+                    StartDate = s.StartDate,
+                    EndDate = s.EndDate,
+                    State = s.State,
+                    SubsAmount = s.SubsAmount,
+                    SubsDays = s.SubsDays
+                };
             }).ToList();
         }
 
