@@ -382,6 +382,8 @@ namespace FenreVel.BAL
                             ChatUserModel chatUserModel = _mapper.Map<ChatUserModel>(chatMessage);
                             chatUserModel.ProfilePicUrl = chatMessage.ProfilePicUrl != null ? _evmebexUtilityService.GeneratePreSignedURL(profileBucketName, chatMessage.ProfilePicUrl) : "";
                             await _hubContext.Clients.Group(file.groupName).SendAsync("ReceiveChatMessage", chatUserModel, chatResponseModel);
+                            serviceResponse.result = true;
+                            serviceResponse.apiResponseStatus = APIResponseStatus.Success;
                         }
 
                         else

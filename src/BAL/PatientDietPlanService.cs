@@ -43,6 +43,7 @@ namespace FenreVel.BAL
 
                     _patientRepository.Update(patientDietPlan);
                     _patientRepository.SaveChangesManaged();
+                    isActive = true;
                 }
             }
             catch (Exception ex)

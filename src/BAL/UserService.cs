@@ -347,14 +347,13 @@ namespace FenreVel.BAL
                 existingUserProf.ModifiedOn = modifiedOn;
                 _userProfileRepository.Update(existingUserProf);
                 _userProfileRepository.SaveChangesManaged();
+                retValue = true;
             }
             else
             {
                 throw new Exception("Record not found to update");
             }
 
-            // Returns false even after a successful save, so callers cannot use the result to tell
-            // success from failure.
             return retValue;
         }
 
@@ -424,7 +423,7 @@ namespace FenreVel.BAL
                                 {
                                     _tokenHelper.InvalidateUserLogin(new List<Guid> { _userStatusModel.UserId });
                                 }
-
+                                retValue = true;
                             }
                             catch (Exception ex)
                             {
@@ -501,6 +500,7 @@ namespace FenreVel.BAL
                             notification_ed.CreatedBy = modifiedBy;
                             await _notificationService.AddUpdateNotification(notification_ed);
                             dbTransactionManager.CommitTransaction();
+                            retValue = true;
                         }
                         catch (Exception ex)
                         {
@@ -553,7 +553,7 @@ namespace FenreVel.BAL
                             {
                                 _tokenHelper.InvalidateUserLogin(new List<Guid> { _userStatusModel.UserId });
                             }
-
+                            retValue = true;
                         }
                         catch (Exception ex)
                         {
@@ -763,11 +763,9 @@ namespace FenreVel.BAL
                     // The first Doctor profile found is reported as every non-doctor's doctor. If
                     // no doctor exists, roots is null and this throws.
                     var roots = _userProfileRepository.GetSingle(d => d.UserType == UserTypeEnum.Doctor.GetHashCode());
-                    // Builds "Salutation First Middle Last". Because of the extra " ", a name with
-                    // no middle name gets a double space. For example, Dr, Ann and Lee give "Dr
-                    // Ann  Lee".
+                    // Builds "Salutation First Middle Last", one space between the parts present.
                     string root_doctor_name = (!string.IsNullOrWhiteSpace(((SalutationEnum)Enum.Parse(typeof(SalutationEnum), roots.Salutation.ToString())).ToString()) ? ((SalutationEnum)Enum.Parse(typeof(SalutationEnum), roots.Salutation.ToString())).ToString() + " " : "") +
-                                      (!string.IsNullOrWhiteSpace(roots.FirstName) ? roots.FirstName + " " : "") + " " +
+                                      (!string.IsNullOrWhiteSpace(roots.FirstName) ? roots.FirstName + " " : "") +
                                       (!string.IsNullOrWhiteSpace(roots.MiddleName) ? roots.MiddleName + " " : "") +
                                       roots.LastName;
                     string root_doctor_id = roots.UserId.ToString();
@@ -787,7 +785,7 @@ namespace FenreVel.BAL
                         string educatorId = s.EducatorId.ToString();
                         var educator = _userProfileRepository.GetSingle(d => d.UserId == Guid.Parse(educatorId));
                         string educator_doctor_name = (!string.IsNullOrWhiteSpace(((SalutationEnum)Enum.Parse(typeof(SalutationEnum), educator.Salutation.ToString())).ToString()) ? ((SalutationEnum)Enum.Parse(typeof(SalutationEnum), educator.Salutation.ToString())).ToString() + " " : "") +
-                                      (!string.IsNullOrWhiteSpace(educator.FirstName) ? educator.FirstName + " " : "") + " " +
+                                      (!string.IsNullOrWhiteSpace(educator.FirstName) ? educator.FirstName + " " : "") +
                                       (!string.IsNullOrWhiteSpace(educator.MiddleName) ? educator.MiddleName + " " : "") +
                                       educator.LastName;
                         string educator_id = educator.UserId.ToString();
@@ -801,7 +799,7 @@ namespace FenreVel.BAL
                         {
                             var visitor = _userProfileRepository.GetSingle(d => d.UserId == visitorPatient.VisitorId);
                             visitors.Add((!string.IsNullOrWhiteSpace(((SalutationEnum)Enum.Parse(typeof(SalutationEnum), visitor.Salutation.ToString())).ToString()) ? ((SalutationEnum)Enum.Parse(typeof(SalutationEnum), visitor.Salutation.ToString())).ToString() + " " : "") +
-                                      (!string.IsNullOrWhiteSpace(visitor.FirstName) ? visitor.FirstName + " " : "") + " " +
+                                      (!string.IsNullOrWhiteSpace(visitor.FirstName) ? visitor.FirstName + " " : "") +
                                       (!string.IsNullOrWhiteSpace(visitor.MiddleName) ? visitor.MiddleName + " " : "") +
                                       visitor.LastName);
                         }

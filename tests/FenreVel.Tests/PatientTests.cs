@@ -105,7 +105,10 @@ namespace FenreVel.Tests
             await hub.InvokeAsync<string>("RegisterGroupChat", group, educator.Id.ToString());
             byte[] image = { 71, 73, 70, 56, 1 };
 
-            await _api.Upload("upload/Patient/v1/ChatImageUpload", patient.Token, "FormFile", "x.gif", image, new Dictionary<string, string> { ["userId"] = patient.Id.ToString(), ["groupName"] = group });
+            var reply = await _api.Upload("upload/Patient/v1/ChatImageUpload", patient.Token, "FormFile", "x.gif", image, new Dictionary<string, string> { ["userId"] = patient.Id.ToString(), ["groupName"] = group });
+
+            Assert.True((bool)reply.Result);
+            Assert.Equal((int)APIResponseStatus.Success, (int)reply.Body["apiResponseStatus"]);
 
             var message = await received.Task.WaitAsync(TimeSpan.FromSeconds(10));
             string key = _api.Db(db => db.ChatMessage.Single(c => c.GroupName == group && c.MessageType == (int)ChatMessageType.Image).ImageUrl);
@@ -137,11 +140,15 @@ namespace FenreVel.Tests
 
             var created = await _api.Post("api/Patient/v1/DietPlan", new { PatientId = patient.Id, DietPlan = "{\"breakfast\":\"oats\"}", CreatedOn = "14-12-2026" }, educator.Token);
             var listed = await _api.Get("api/Patient/v1/getDietPlan/" + patient.Id, patient.Token);
-            await _api.Get("api/Patient/v1/toggleDietPlan/" + (string)created.Result, educator.Token);
+            var toggled = await _api.Get("api/Patient/v1/toggleDietPlan/" + (string)created.Result, educator.Token);
+            var unknown = await _api.Get("api/Patient/v1/toggleDietPlan/" + Guid.NewGuid(), educator.Token);
             var afterToggle = await _api.Get("api/Patient/v1/getDietPlan/" + patient.Id, patient.Token);
 
             Assert.Equal("{\"breakfast\":\"oats\"}", (string)listed.Result.Single()["dietPlan"]);
+            Assert.True((bool)toggled.Result);
+            Assert.Equal((int)APIResponseStatus.Success, (int)toggled.Body["apiResponseStatus"]);
             Assert.Empty(afterToggle.Result);
+            Assert.False((bool)unknown.Result);
         }
     }
 }

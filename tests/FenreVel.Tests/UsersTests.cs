@@ -51,7 +51,9 @@ namespace FenreVel.Tests
             var patient = await _api.NewPatient(await _api.NewEducator());
             var visitor = await _api.NewVisitor(patient);
 
-            await _api.Post("api/Users/v1/UpdateVisitor", new { VisitorId = visitor.Id, Salutation = 12, FirstName = "Victor", LastName = "Guest", Email = visitor.Email, PhoneNo = " 90000001 " }, patient.Token);
+            var reply = await _api.Post("api/Users/v1/UpdateVisitor", new { VisitorId = visitor.Id, Salutation = 12, FirstName = "Victor", LastName = "Guest", Email = visitor.Email, PhoneNo = " 90000001 " }, patient.Token);
+
+            Assert.True((bool)reply.Result);
 
             var stored = _api.Db(db => db.UserProfile.Single(u => u.UserId == visitor.Id));
             Assert.Equal("Victor", stored.FirstName);
@@ -64,7 +66,8 @@ namespace FenreVel.Tests
             var patient = await _api.NewPatient(await _api.NewEducator());
             var visitor = await _api.NewVisitor(patient);
 
-            await _api.Post("api/Users/v1/UpdateVisitorStatus", new { UserId = visitor.Id, IsActive = false }, patient.Token);
+            var deactivated = await _api.Post("api/Users/v1/UpdateVisitorStatus", new { UserId = visitor.Id, IsActive = false }, patient.Token);
+            Assert.True((bool)deactivated.Result);
             Assert.Equal(HttpStatusCode.Unauthorized, (await _api.Get("api/Users/v1/UserFeedback", visitor.Token)).Status);
             Assert.Null(await _api.Login(visitor.Email, visitor.Password));
 
@@ -83,7 +86,9 @@ namespace FenreVel.Tests
             var educator = await _api.NewEducator();
             var patient = await _api.NewPatient(educator);
 
-            await _api.Post("api/Users/v1/UpdatePatientCriticalityStatus", new { UserId = patient.Id, CriticalityStatus = (int)PatientStatus.Moderate }, educator.Token);
+            var reply = await _api.Post("api/Users/v1/UpdatePatientCriticalityStatus", new { UserId = patient.Id, CriticalityStatus = (int)PatientStatus.Moderate }, educator.Token);
+
+            Assert.True((bool)reply.Result);
 
             Assert.Equal((int)PatientStatus.Moderate, _api.Db(db => db.UserProfile.Single(u => u.UserId == patient.Id).CriticalityStatus));
             string message = string.Format(NotificationMessages.Patient_CriticalityStatus_Update_Notification, patient.Email, "Moderate");
@@ -98,7 +103,9 @@ namespace FenreVel.Tests
             var educator = await _api.NewEducator();
             var patient = await _api.NewPatient(educator);
 
-            await _api.Post("api/Users/v1/UpdatePatientStatus", new { UserId = patient.Id, IsActive = false }, educator.Token);
+            var reply = await _api.Post("api/Users/v1/UpdatePatientStatus", new { UserId = patient.Id, IsActive = false }, educator.Token);
+
+            Assert.True((bool)reply.Result);
 
             Assert.Equal(HttpStatusCode.Unauthorized, (await _api.Get("api/Users/v1/GetUserProfile", patient.Token)).Status);
             Assert.Null(await _api.Login(patient.Email, patient.Password));
@@ -120,7 +127,7 @@ namespace FenreVel.Tests
                 Assert.Equal("17-05-1990", (string)profile["dob"]);
                 Assert.Equal(educator.Id.ToString(), (string)profile["educatorUserId"]);
                 Assert.Equal(ApiFixture.DoctorId.ToString(), (string)profile["doctorUserId"]);
-                Assert.Equal("MRS Vera  Visitor", (string)profile["visitors"].Single());
+                Assert.Equal("MRS Vera Visitor", (string)profile["visitors"].Single());
             }
         }
 
