@@ -32,7 +32,11 @@ if [ ! -f "$PGDATA/PG_VERSION" ]; then
     [ "$(id -u)" = 0 ] && chown postgres "$PGDATA"
     as_pg "$PG_BIN/initdb" -D "$PGDATA" -U postgres --auth=trust >/dev/null
 fi
-if ! as_pg "$PG_BIN/pg_ctl" -D "$PGDATA" status >/dev/null 2>&1; then
+# Started when nothing answers on the port. A server of an earlier run that is still shutting
+# down is waited for, and the lock files that a killed one left behind are removed.
+if ! "$PG_BIN/pg_isready" -q -h localhost -p "$PG_PORT"; then
+    as_pg "$PG_BIN/pg_ctl" -D "$PGDATA" -m fast -w stop >/dev/null 2>&1 || true
+    rm -f "$PGDATA/postmaster.pid" "$PGDATA"/.s.PGSQL.*
     as_pg "$PG_BIN/pg_ctl" -D "$PGDATA" -w -l "$PGDATA/server.log" \
         -o "-p $PG_PORT -c listen_addresses=localhost -k $PGDATA" start >/dev/null
 fi
