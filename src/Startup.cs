@@ -71,10 +71,10 @@ namespace FenreVel
             services.AddTransient<IPatientCriticalityLogRepository, PatientCriticalityLogRepository>();
             services.AddTransient<IPatientDietPlanRepository, PatientDietPlanRepository>();
             services.AddTransient<IEvmebexUtilityService, EvmebexUtilityService>();
-            // The hubs are singletons so one instance can be injected into long-lived services
-            // such as Notificationscheduler.
-            services.AddSingleton<EvmebexChatHub>();
-            services.AddSingleton<EvmebexNotificationHub>();
+            // Each hub invocation gets its own hub; Notificationscheduler gets one of its own and
+            // pushes through the hub context.
+            services.AddTransient<EvmebexChatHub>();
+            services.AddTransient<EvmebexNotificationHub>();
             services.AddTransient<IUserService, UserService>();
             services.AddTransient<IAuthService, AuthService>();
             services.AddTransient<IPatientCaseService, PatientCaseService>();
@@ -115,6 +115,7 @@ namespace FenreVel
             // Routing runs before the custom middlewares and UseEndpoints, so the endpoint is
             // already selected when they run.
             app.UseRouting();
+            app.UseCors(options => options.AllowAnyOrigin());
 
             // Order matters here: the response interceptor wraps everything after it, including
             // the token check.
@@ -134,8 +135,6 @@ namespace FenreVel
                 // 10.
                 endpoints.Select().Filter().OrderBy().Count().MaxTop(10);
             });
-
-            app.UseCors(options => options.AllowAnyOrigin());
 
             app.UseEndpoints(endpoints =>
             {

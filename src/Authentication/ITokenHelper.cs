@@ -3,6 +3,7 @@ using FenreVel.Model;
 using System;
 using System.Collections.Generic;
 using FenreVel.Common;
+using Microsoft.AspNetCore.Http;
 
 namespace FenreVel.Authentication
 {
@@ -16,5 +17,9 @@ namespace FenreVel.Authentication
         SecurityToken ValidateToken(string token, out int LifetimeExpirtedFlag);
         AuthClaimModel ValidateAndGetTokenClaims(string token, out bool RefreshedAccessTokenRecieved);
         void InvalidateUserLogin(List<Guid> UserIds);
+        /// <summary>
+        /// The user of the accepted access token in the request header "cat", or null.
+        /// </summary>
+        Guid? GetUserId(HttpContext context);
     }
 }

@@ -1,5 +1,6 @@
 using FenreVel.Common;
 using FenreVel.Model;
+using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
 using Microsoft.IdentityModel.Tokens;
 using System;
@@ -110,6 +111,14 @@ namespace FenreVel.Authentication
             {
                 _tokencache.InvalidateUserToken(userId);
             }
+        }
+
+        public Guid? GetUserId(HttpContext context)
+        {
+            string token = context.Request.Headers[AppConstants.HeadrKeyAccessToken];
+            AuthClaimModel userClaimModel = string.IsNullOrWhiteSpace(token) ? null : ValidateAndGetTokenClaims(token, out _);
+            string userId = userClaimModel?.claims.Where(c => c.Type == ClaimType.UserId.ToString()).Select(c => c.Value).FirstOrDefault();
+            return Guid.TryParse(userId, out Guid id) ? id : (Guid?)null;
         }
     }
 }

@@ -298,7 +298,7 @@ namespace FenreVel.BAL
             IEnumerable<PatientLabReportOdataModel> patientLabReportModel = _mapper.Map<IEnumerable<PatientLabReportOdataModel>>(patientLabReports);           
             return patientLabReportModel.AsQueryable();
         }
-        public IEnumerable<ChatMessageModel> ChatHistory(string groupName)
+        public IEnumerable<ChatMessageModel> ChatHistory(string groupName, Guid userId)
         {
             IEnumerable<ChatMessageModel> chatMessageModels=null;
 
@@ -307,6 +307,11 @@ namespace FenreVel.BAL
             string profileBucketName = _Configuration.GetValue<string>("AWS:ProfileBucket");
             try
             {
+                // Only a user who has joined the group may read its history.
+                if (!_chatHistoryRepository.GetAllByCondition(c => c.GroupName == groupName && c.UserId == userId).Any())
+                {
+                    return Enumerable.Empty<ChatMessageModel>();
+                }
                 IEnumerable<ChatMessage> chatMessages = _chatHistoryRepository.GetAllByCondition(c => c.GroupName == groupName);
                 chatMessageModels = _mapper.Map<IEnumerable<ChatMessageModel>>(chatMessages);
 

@@ -913,6 +913,21 @@ namespace FenreVel.BAL
 
             return tncTxtString;
         }
+
+        public bool HasPatientAccess(int userType, Guid userId, Guid patientId)
+        {
+            if (userId == patientId)
+            {
+                return true;
+            }
+            if (userType == UserTypeEnum.Visitor.GetHashCode())
+            {
+                return _vistorPatientMapRepository.GetAllByCondition(v => v.VisitorId == userId && v.PatientId == patientId && v.IsActive).Any();
+            }
+            Guid doctorId = EvmebexCommonUtility.GetImpersonatedDoctorId(userId);
+            return _subscriptionDtlsRepository.GetAllByCondition(s => s.PatientId == patientId && s.IsLatest == true &&
+                ((userType == UserTypeEnum.Doctor.GetHashCode() && s.DoctorId == doctorId) || (userType == UserTypeEnum.Educator.GetHashCode() && s.EducatorId == userId))).Any();
+        }
     }
 
 

@@ -47,6 +47,10 @@ namespace FenreVel.Controllers
         {
             try
             {
+                if (!_UserService.HasPatientAccess(int.Parse(GetClaimByClaimType(ClaimType.UserType)), Guid.Parse(GetClaimByClaimType(ClaimType.UserId)), patientId))
+                {
+                    return Enumerable.Empty<PatientDailyLogOdataModel>().AsQueryable();
+                }
                 return _patientDailyLogService.GetDailyLogODATA(patientId);
             }
             catch (Exception ex)
@@ -64,6 +68,10 @@ namespace FenreVel.Controllers
         {
             try
             {
+                if (!_UserService.HasPatientAccess(int.Parse(GetClaimByClaimType(ClaimType.UserType)), Guid.Parse(GetClaimByClaimType(ClaimType.UserId)), patientId))
+                {
+                    return Enumerable.Empty<PatientLabReportOdataModel>().AsQueryable();
+                }
                 return _patientDailyLogService.GetLabReportODATA(patientId);
             }
             catch (Exception ex)
@@ -174,7 +182,7 @@ namespace FenreVel.Controllers
         {
             try
             {
-                return _patientDailyLogService.ChatHistory(groupName);
+                return _patientDailyLogService.ChatHistory(groupName, Guid.Parse(GetClaimByClaimType(ClaimType.UserId)));
             }
             catch (Exception ex)
             {
@@ -354,14 +362,15 @@ namespace FenreVel.Controllers
             }
             if (ToDate == null || ToDate.Length == 0)
             {
-                parms.ToDate = DateTime.Now.Date.ToString("dd-MM-yyyy");
+                parms.ToDate = DateTime.UtcNow.Date.ToString("dd-MM-yyyy");
             }
             try
             {
                 Guid userId = Guid.Parse(GetClaimByClaimType(ClaimType.UserId));
                 var userType = int.Parse(GetClaimByClaimType(ClaimType.UserType));
                 var retVal = _reportService.GetPatientCriticalityTrend(userType, userId,parms);
-                return retVal.AsEnumerable<FenreVel.DAL.Projections.PatientCriticalityTrendProjection>();
+                // Null means no access, which is answered with no rows.
+                return (retVal ?? Enumerable.Empty<FenreVel.DAL.Projections.PatientCriticalityTrendProjection>()).AsEnumerable<FenreVel.DAL.Projections.PatientCriticalityTrendProjection>();
             }
             catch (Exception ex)
             {

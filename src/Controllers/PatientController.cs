@@ -24,12 +24,15 @@ namespace FenreVel.Controllers
         private readonly IPatientDailyLogService _patientDailyLogService;
         private readonly IPatientDietPlanService _patientDietPlanService;
         private readonly IEvmebexUtilityService _evmebexUtilityService;
+        private readonly IUserService _userService;
         public PatientController(ILogger<PatientController> logger,
             IPatientCaseService patientCaseService,
             IPatientDailyLogService patientDailyLogService,
             IPatientDietPlanService patientDietPlanService,
-            IEvmebexUtilityService evmebexUtilityService)
+            IEvmebexUtilityService evmebexUtilityService,
+            IUserService userService)
         {
+            _userService = userService;
             _logger = logger;
             _patientCaseService = patientCaseService;
             _patientDietPlanService = patientDietPlanService;
@@ -76,6 +79,12 @@ namespace FenreVel.Controllers
             ServiceResponse<PatientCaseHistoryReturnModel> serviceResponse = new ServiceResponse<PatientCaseHistoryReturnModel>();
             try
             {
+                if (!_userService.HasPatientAccess(int.Parse(GetClaimByClaimType(ClaimType.UserType)), Guid.Parse(GetClaimByClaimType(ClaimType.UserId)), patientId))
+                {
+                    serviceResponse.ErrorMessage = ErrorMessages.Unauthorized_Acess;
+                    serviceResponse.apiResponseStatus = APIResponseStatus.Error;
+                    return serviceResponse;
+                }
                 PatientCaseHistoryReturnModel medicalDeatils = await _patientCaseService.GetMedicalHistory(patientId);
                 serviceResponse.result = medicalDeatils;
                 serviceResponse.apiResponseStatus = APIResponseStatus.Success;
@@ -166,6 +175,12 @@ namespace FenreVel.Controllers
             ServiceResponse<bool> serviceResponse = new ServiceResponse<bool>();
             try
             {
+                if (Guid.Parse(file.userId) != Guid.Parse(GetClaimByClaimType(ClaimType.UserId)))
+                {
+                    serviceResponse.ErrorMessage = ErrorMessages.Unauthorized_Acess;
+                    serviceResponse.apiResponseStatus = APIResponseStatus.Error;
+                    return serviceResponse;
+                }
                 serviceResponse = await _patientDailyLogService.ChatImageUpload(file);
             }
             catch (Exception ex)
@@ -283,6 +298,12 @@ namespace FenreVel.Controllers
 
             try
             {
+                if (!_userService.HasPatientAccess(int.Parse(GetClaimByClaimType(ClaimType.UserType)), Guid.Parse(GetClaimByClaimType(ClaimType.UserId)), patientId))
+                {
+                    serviceResponse.ErrorMessage = ErrorMessages.Unauthorized_Acess;
+                    serviceResponse.apiResponseStatus = APIResponseStatus.Error;
+                    return serviceResponse;
+                }
                 List<PatientDietPlanModel> dailLog = await _patientDietPlanService.GetDietPlan(patientId);
                 serviceResponse.apiResponseStatus = APIResponseStatus.Success;
                 serviceResponse.result = dailLog;

@@ -58,9 +58,7 @@ namespace FenreVel.Middlewares
             catch (Exception ex)
             {
                 _logger.LogError(ex,ex.Message);
-                // If the response has already started, this text is appended to whatever body was
-                // sent.
-                await context.Response.WriteAsync("Exception in Intercepter");
+                throw;
             }
         }
     }

@@ -1,4 +1,5 @@
 using AutoMapper;
+using FenreVel.Authentication;
 using FenreVel.BAL.IService;
 using FenreVel.Common;
 using FenreVel.DAL.Entites;
@@ -19,17 +20,19 @@ namespace FenreVel.NotificationHubs
         private readonly IUserProfileRepository _userProfileRepository;
         private readonly IChatHistoryRepository _chatHistoryRepository;
         private readonly IEvmebexUtilityService _evmebexUtilityService;
+        private readonly ITokenHelper _tokenHelper;
         private string bucketName = "";
         private string profileBucketName = "";
         private readonly Microsoft.Extensions.Configuration.IConfiguration _Configuration;
         private readonly IMapper _mapper;
 
-        public EvmebexChatHub(IServiceScopeFactory factory, IConfiguration Configuration, IMapper mapper)
+        public EvmebexChatHub(IServiceProvider provider, IConfiguration Configuration, IMapper mapper)
         {
-            _userChatManager = factory.CreateScope().ServiceProvider.GetRequiredService<IUserChatManager>();
-            _chatHistoryRepository = factory.CreateScope().ServiceProvider.GetRequiredService<IChatHistoryRepository>();
-            _userProfileRepository = factory.CreateScope().ServiceProvider.GetRequiredService<IUserProfileRepository>();
-            _evmebexUtilityService = factory.CreateScope().ServiceProvider.GetRequiredService<IEvmebexUtilityService>();
+            _userChatManager = provider.GetRequiredService<IUserChatManager>();
+            _chatHistoryRepository = provider.GetRequiredService<IChatHistoryRepository>();
+            _userProfileRepository = provider.GetRequiredService<IUserProfileRepository>();
+            _evmebexUtilityService = provider.GetRequiredService<IEvmebexUtilityService>();
+            _tokenHelper = provider.GetRequiredService<ITokenHelper>();
             _Configuration = Configuration;
             _mapper = mapper;
             bucketName = _Configuration.GetValue<string>("AWS:ChatBucket");
@@ -41,7 +44,7 @@ namespace FenreVel.NotificationHubs
         {
             var context = Context.GetHttpContext();
             var user = _userProfileRepository.GetSingle(p => p.UserId == Guid.Parse(userId));
-            if(user!=null)
+            if(user!=null && user.UserId == _tokenHelper.GetUserId(context))
             {
                 _userChatManager.KeepUserChatConnection(groupName, userId, Context.ConnectionId);
                 var usModel = _mapper.Map<RegisterUserProfileModel>(user);
@@ -136,7 +139,7 @@ namespace FenreVel.NotificationHubs
         public async Task SendChatMessage(string groupName, string userId, string message)
         {
             var user = _userProfileRepository.GetSingle(p => p.UserId == Guid.Parse(userId));
-            if(user!=null)
+            if(user!=null && user.UserId == _tokenHelper.GetUserId(Context.GetHttpContext()))
             {
                 var usModel = _mapper.Map<RegisterUserProfileModel>(user);
                 ChatMessage chatRes = new ChatMessage()

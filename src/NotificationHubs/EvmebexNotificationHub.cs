@@ -1,4 +1,5 @@
 using AutoMapper;
+using FenreVel.Authentication;
 using FenreVel.BAL.IService;
 using FenreVel.Model;
 using Microsoft.AspNetCore.Http;
@@ -16,17 +17,25 @@ namespace FenreVel.NotificationHubs
     {
         private readonly IUserNotiConnectionManager _userNotiConnectionManager;
         private readonly ILogger<EvmebexNotificationHub> _logger;
+        private readonly IHubContext<EvmebexNotificationHub> _hubContext;
+        private readonly ITokenHelper _tokenHelper;
 
-        public EvmebexNotificationHub(IServiceScopeFactory factory, ILogger<EvmebexNotificationHub> logger)
+        public EvmebexNotificationHub(IServiceProvider provider, ILogger<EvmebexNotificationHub> logger, IHubContext<EvmebexNotificationHub> hubContext)
         {
-            _userNotiConnectionManager = factory.CreateScope().ServiceProvider.GetRequiredService<IUserNotiConnectionManager>();
+            _userNotiConnectionManager = provider.GetRequiredService<IUserNotiConnectionManager>();
+            _tokenHelper = provider.GetRequiredService<ITokenHelper>();
             _logger = logger;
+            _hubContext = hubContext;
         }
 
         public string GetConnectionId()
         {
             var context = Context.GetHttpContext();
             var userId = Guid.Parse((string)context.Request.Query["userId"]);
+            if (_tokenHelper.GetUserId(context) != userId)
+            {
+                return null;
+            }
             _userNotiConnectionManager.KeepUserConnection(userId, Context.ConnectionId);
             return Context.ConnectionId;
         }
@@ -54,7 +63,7 @@ namespace FenreVel.NotificationHubs
                     {
                         IEnumerable<Task> sendTask = connections.Select(async connectionId =>
                         {
-                            await Clients.Client(connectionId).SendAsync("ReceiveEvmebexNotification", notification);
+                            await _hubContext.Clients.Client(connectionId).SendAsync("ReceiveEvmebexNotification", notification);
                         });
                         await Task.WhenAll(sendTask);
                     }

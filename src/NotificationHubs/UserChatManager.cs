@@ -28,9 +28,12 @@ namespace FenreVel.NotificationHubs
         public string GetUserNameByConnection(string connectionId)
         {
             string userId = "";
-            if (userConnectionDetail.ContainsKey(connectionId))
+            lock (userConnectionMapLocker)
             {
-                userId = userConnectionDetail[connectionId];
+                if (userConnectionDetail.ContainsKey(connectionId))
+                {
+                    userId = userConnectionDetail[connectionId];
+                }
             }
             return userId;
         }
@@ -63,7 +66,7 @@ namespace FenreVel.NotificationHubs
             {
                 if (groupName != null && userConnectionMap.ContainsKey(groupName))
                 {
-                    connections = userConnectionMap[groupName];
+                    connections = new List<string>(userConnectionMap[groupName]);
                 }
             }
 

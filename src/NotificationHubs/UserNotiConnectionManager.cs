@@ -46,7 +46,7 @@ namespace FenreVel.NotificationHubs
             {
                 if (userConnectionMap.ContainsKey(userId))
                 {
-                    connections = userConnectionMap[userId];
+                    connections = new List<string>(userConnectionMap[userId]);
                 }
             }
 

@@ -259,10 +259,14 @@ namespace FenreVel.Tests
             return data.ToArray();
         }
 
-        public async Task<HubConnection> Hub(string path)
+        public async Task<HubConnection> Hub(string path, string token)
         {
             var connection = new HubConnectionBuilder()
-                .WithUrl(new Uri(Server.BaseAddress, path), HttpTransportType.LongPolling, o => o.HttpMessageHandlerFactory = _ => Server.CreateHandler())
+                .WithUrl(new Uri(Server.BaseAddress, path), HttpTransportType.LongPolling, o =>
+                {
+                    o.HttpMessageHandlerFactory = _ => Server.CreateHandler();
+                    o.Headers.Add(AppConstants.HeadrKeyAccessToken, token);
+                })
                 .Build();
             await connection.StartAsync();
             return connection;

@@ -31,6 +31,12 @@ namespace FenreVel.Tests
             var codeTypes = await _api.Get("api/AppMData/v1/GetCodeTypes", token);
             Assert.Equal(HttpStatusCode.OK, codeTypes.Status);
             Assert.Equal("SubscriptionStatusCT", (string)codeTypes.Result.Single(c => (int)c["codeTypeId"] == 13)["codeTypeDesc"]);
+
+            var crossOrigin = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, "api/AppMData/v1/GetCodeTypes");
+            crossOrigin.Headers.Add("Origin", "http://app.test");
+            crossOrigin.Headers.Add(AppConstants.HeadrKeyAccessToken, token);
+            var cors = await _api.Http.SendAsync(crossOrigin);
+            Assert.Equal("*", cors.Headers.GetValues("Access-Control-Allow-Origin").Single());
         }
 
         [Fact]

@@ -26,12 +26,14 @@ namespace FenreVel.Tests
             var patient = await _api.NewPatient(educator);
             string group = "chat-" + patient.Id.ToString("N");
             var seenByEducator = new ConcurrentQueue<string>();
-            await using var educatorHub = await _api.Hub("api/EvmebexChatHub");
+            await using var educatorHub = await _api.Hub("api/EvmebexChatHub", educator.Token);
             educatorHub.On<JsonElement, JsonElement>("ReceiveChatMessage", (user, message) => seenByEducator.Enqueue(message.GetProperty("message").GetString()));
-            var patientHub = await _api.Hub("api/EvmebexChatHub");
+            var patientHub = await _api.Hub("api/EvmebexChatHub", patient.Token);
 
             await educatorHub.InvokeAsync<string>("RegisterGroupChat", group, educator.Id.ToString());
+            Assert.Null(await patientHub.InvokeAsync<string>("RegisterGroupChat", group, educator.Id.ToString()));
             await patientHub.InvokeAsync<string>("RegisterGroupChat", group, patient.Id.ToString());
+            await patientHub.InvokeAsync("SendChatMessage", group, educator.Id.ToString(), "sent as the educator");
             await patientHub.InvokeAsync("SendChatMessage", group, patient.Id.ToString(), "hello educator");
             await patientHub.DisposeAsync();
 
@@ -47,6 +49,8 @@ namespace FenreVel.Tests
             var history = await _api.Get($"odataAPI/v1/GetChatHistory(groupName='{group}')", educator.Token);
             Assert.Equal(expected, history.Value.Select(m => (string)m["Message"]));
             Assert.Equal((int)ChatMessageType.Text, (int)history.Value[2]["MessageType"]);
+            var outsider = await _api.NewEducator();
+            Assert.Empty((await _api.Get($"odataAPI/v1/GetChatHistory(groupName='{group}')", outsider.Token)).Value);
         }
 
         [Fact]
@@ -55,9 +59,11 @@ namespace FenreVel.Tests
             var educator = await _api.NewEducator();
             var patient = await _api.NewPatient(educator);
             var pushed = new TaskCompletionSource<JsonElement>();
-            await using var hub = await _api.Hub("api/EvmebexNotificationHub?userId=" + patient.Id);
+            await using var hub = await _api.Hub("api/EvmebexNotificationHub?userId=" + patient.Id, patient.Token);
             hub.On<JsonElement>("ReceiveEvmebexNotification", counts => pushed.TrySetResult(counts));
             await hub.InvokeAsync<string>("GetConnectionId");
+            await using var impostor = await _api.Hub("api/EvmebexNotificationHub?userId=" + patient.Id, educator.Token);
+            Assert.Null(await impostor.InvokeAsync<string>("GetConnectionId"));
 
             await _api.Post("api/Users/v1/UpdatePatientCriticalityStatus", new { UserId = patient.Id, CriticalityStatus = (int)PatientStatus.Severe }, educator.Token);
 

@@ -39,9 +39,13 @@ namespace FenreVel.Tests
 
             var logs = await OData($"GetDailyLog(patientId={patient.Id})", educator.Token);
             var labs = await OData($"GetLabReport(patientId={patient.Id})", educator.Token);
+            var stranger = await _api.NewEducator();
 
             Assert.Equal(new[] { "lunch", "dinner" }, logs.Value.Select(l => (string)l["Details"]));
             Assert.Equal("Lipids", (string)labs.Value.Single()["TestName"]);
+            Assert.Equal(2, (await OData($"GetDailyLog(patientId={patient.Id})", patient.Token)).Value.Count);
+            Assert.Empty((await OData($"GetDailyLog(patientId={patient.Id})", stranger.Token)).Value);
+            Assert.Empty((await OData($"GetLabReport(patientId={patient.Id})", stranger.Token)).Value);
         }
 
         [Fact]
@@ -193,7 +197,8 @@ namespace FenreVel.Tests
             Assert.Equal(new[] { "Normal", "Normal", "Normal", "Moderate" }, trend.Value.Select(t => (string)t["CriticalityStatusStr"]));
             Assert.Equal(Enumerable.Range(0, 4).Select(d => today.AddDays(d - 5)), trend.Value.Select(t => ((DateTime)t["CreatedAt"]).Date));
             Assert.Equal(4, own.Value.Count);
-            Assert.Null(refused.Value);
+            Assert.Empty(refused.Value);
+            await Assert.ThrowsAnyAsync<Exception>(() => OData($"GetPatientCriticalityTrend(PatientId={patient.Id},FromDate='1 March',ToDate='')", educator.Token));
         }
     }
 }

@@ -26,6 +26,8 @@ namespace FenreVel.Tests
 
             var recorded = await _api.Post("api/Patient/v1/MedicalLog", ApiFixture.CaseHistory(patient), patient.Token);
             var read = await _api.Get($"api/Patient/v1/{patient.Id}/GetMedicalLog", patient.Token);
+            var otherPatient = await _api.NewPatient(await _api.NewEducator());
+            var refused = await _api.Get($"api/Patient/v1/{patient.Id}/GetMedicalLog", otherPatient.Token);
             var login = await _api.Post("api/Auth/v1/Login", new { userId = patient.Email, password = patient.Password });
 
             Assert.False((bool)recorded.Result["showMedicalLogForm"]);
@@ -37,6 +39,7 @@ namespace FenreVel.Tests
             Assert.Equal("01-01-2025", (string)read.Result["medicalHistory"].Single()["toDate"]);
             Assert.Equal("Metformin", (string)read.Result["medications"].Single()["medicationName"]);
             Assert.Equal("03-03-2010", (string)read.Result["surgeryDetails"].Single()["surgeryDate"]);
+            Assert.Equal(ErrorMessages.Unauthorized_Acess, refused.Error);
             Assert.Equal(patient.SubsCode, (string)login.Result["subsCode"]);
             Assert.False((bool)login.Result["showMedicalLogForm"]);
             Assert.True((bool)login.Result["showSmokingForm"]);
@@ -97,7 +100,7 @@ namespace FenreVel.Tests
             var patient = await _api.NewPatient(educator);
             string group = "group-" + patient.Id.ToString("N");
             var received = new TaskCompletionSource<JsonElement>();
-            await using var hub = await _api.Hub("api/EvmebexChatHub");
+            await using var hub = await _api.Hub("api/EvmebexChatHub", educator.Token);
             hub.On<JsonElement, JsonElement>("ReceiveChatMessage", (user, message) =>
             {
                 if (message.GetProperty("messageType").GetInt32() == (int)ChatMessageType.Image) received.TrySetResult(message);
@@ -105,11 +108,13 @@ namespace FenreVel.Tests
             await hub.InvokeAsync<string>("RegisterGroupChat", group, educator.Id.ToString());
             byte[] image = { 71, 73, 70, 56, 1 };
 
+            var forged = await _api.Upload("upload/Patient/v1/ChatImageUpload", patient.Token, "FormFile", "x.gif", image, new Dictionary<string, string> { ["userId"] = educator.Id.ToString(), ["groupName"] = group });
             var reply = await _api.Upload("upload/Patient/v1/ChatImageUpload", patient.Token, "FormFile", "x.gif", image, new Dictionary<string, string> { ["userId"] = patient.Id.ToString(), ["groupName"] = group });
 
             Assert.True((bool)reply.Result);
             Assert.Equal((int)APIResponseStatus.Success, (int)reply.Body["apiResponseStatus"]);
 
+            Assert.Equal(ErrorMessages.Unauthorized_Acess, forged.Error);
             var message = await received.Task.WaitAsync(TimeSpan.FromSeconds(10));
             string key = _api.Db(db => db.ChatMessage.Single(c => c.GroupName == group && c.MessageType == (int)ChatMessageType.Image).ImageUrl);
             Assert.StartsWith(group + "/", key);
@@ -140,11 +145,14 @@ namespace FenreVel.Tests
 
             var created = await _api.Post("api/Patient/v1/DietPlan", new { PatientId = patient.Id, DietPlan = "{\"breakfast\":\"oats\"}", CreatedOn = "14-12-2026" }, educator.Token);
             var listed = await _api.Get("api/Patient/v1/getDietPlan/" + patient.Id, patient.Token);
+            var otherPatient = await _api.NewPatient(educator);
+            var refused = await _api.Get("api/Patient/v1/getDietPlan/" + patient.Id, otherPatient.Token);
             var toggled = await _api.Get("api/Patient/v1/toggleDietPlan/" + (string)created.Result, educator.Token);
             var unknown = await _api.Get("api/Patient/v1/toggleDietPlan/" + Guid.NewGuid(), educator.Token);
             var afterToggle = await _api.Get("api/Patient/v1/getDietPlan/" + patient.Id, patient.Token);
 
             Assert.Equal("{\"breakfast\":\"oats\"}", (string)listed.Result.Single()["dietPlan"]);
+            Assert.Equal(ErrorMessages.Unauthorized_Acess, refused.Error);
             Assert.True((bool)toggled.Result);
             Assert.Equal((int)APIResponseStatus.Success, (int)toggled.Body["apiResponseStatus"]);
             Assert.Empty(afterToggle.Result);

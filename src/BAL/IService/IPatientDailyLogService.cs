@@ -27,7 +27,7 @@ namespace FenreVel.BAL.IService
 
         Task<ServiceResponse<bool>> ChatImageUpload(ChatFileModel files);
 
-        IEnumerable<ChatMessageModel> ChatHistory(string groupName);
+        IEnumerable<ChatMessageModel> ChatHistory(string groupName, Guid userId);
 
         /// <summary>
         /// Synchronous, unlike RegisterDailyLog. Per the signature, the returned id may be null.

@@ -34,5 +34,10 @@ namespace FenreVel.BAL.IService
         /// </summary>
         Task<bool> UpdateEducatorDetails(Guid userId, int userType, int updateType, string updateInfo);
         Task<string> GetTermsAndCondition();
+        /// <summary>
+        /// The patient, an active visitor of the patient, and the doctor and educator of the
+        /// patient's latest subscription may read the patient's records.
+        /// </summary>
+        bool HasPatientAccess(int userType, Guid userId, Guid patientId);
     }
 }
