@@ -1,7 +1,5 @@
 -- Rows the jobs read: code types and values (AppEnums), global settings (ids as AppConstants
 -- names them), menus per role, the terms version, the root doctor and the super admin.
--- Code value 58 is both UserTypeEnum.Visitor and SubscriptionStatus.ProcessingRenewed in
--- AppEnums; the table can hold it once, so it is seeded as the subscription state.
 
 INSERT INTO "Code_Type" ("CodeTypeId", "CodeTypeDesc") VALUES
 (1, 'Roles'), (2, 'UserTypes'), (3, 'Genders'), (4, 'Salutations'), (5, 'FamilyHistoryCT'),
@@ -10,7 +8,7 @@ INSERT INTO "Code_Type" ("CodeTypeId", "CodeTypeDesc") VALUES
 
 INSERT INTO "Code_Value" ("CodeValueId", "CodeTypeId", "CodeValueDesc") VALUES
 (1, 1, 'SuperAdmin'), (2, 1, 'Admin'), (3, 1, 'Assistant'), (4, 1, 'User'), (5, 1, 'Visitor'),
-(6, 2, 'Doctor'), (7, 2, 'Educator'), (8, 2, 'Patients'),
+(6, 2, 'Doctor'), (7, 2, 'Educator'), (8, 2, 'Patients'), (58, 2, 'Visitor'),
 (9, 3, 'Male'), (10, 3, 'Female'), (11, 3, 'Others'),
 (12, 4, 'MR'), (13, 4, 'MRS'), (14, 4, 'DR'),
 (15, 5, 'HeartAttack'), (16, 5, 'Stroke'), (17, 5, 'Diabetes'), (18, 5, 'Hypertension'), (19, 5, 'Cancer'), (20, 5, 'Other'), (21, 5, 'NA'),
@@ -21,7 +19,7 @@ INSERT INTO "Code_Value" ("CodeValueId", "CodeTypeId", "CodeValueDesc") VALUES
 (43, 10, 'Normal'), (44, 10, 'Warning'), (45, 10, 'Danger'),
 (46, 11, 'Normal'), (47, 11, 'Moderate'), (48, 11, 'Severe'),
 (49, 12, 'Text'), (50, 12, 'Image'), (51, 12, 'System'), (52, 12, 'Error'),
-(53, 13, 'Created'), (54, 13, 'Activated'), (55, 13, 'Renewed'), (56, 13, 'Deactivated'), (57, 13, 'Processing'), (58, 13, 'ProcessingRenewed');
+(53, 13, 'Created'), (54, 13, 'Activated'), (55, 13, 'Renewed'), (56, 13, 'Deactivated'), (57, 13, 'Processing'), (62, 13, 'ProcessingRenewed');
 
 -- Blood pressure is logged as diastolic/systolic, for example 80/120.
 INSERT INTO "AppGlobalSettings" ("AppGlobalSettingsId", "EntityId", "EntityValue") VALUES

@@ -60,14 +60,13 @@ namespace FenreVel.BAL
         /// </summary>
         public async Task UploadFileS3Async(Stream FileStream, string bucketName, string keyName)
         {
-            IAmazonS3 client;
             RegionEndpoint bucketRegion = RegionEndpoint.APSouth1;
 
             var key = _Configuration.GetValue<string>("AWS:AccessKey");
             var secret = _Configuration.GetValue<string>("AWS:SecretKey");
-            client = new AmazonS3Client(key, secret, bucketRegion);
+            using IAmazonS3 client = new AmazonS3Client(key, secret, bucketRegion);
 
-            var fileTransferUtility = new TransferUtility(client);
+            using var fileTransferUtility = new TransferUtility(client);
 
             // TransferUtility reads the stream from its current position; callers should rewind it
             // before calling.
@@ -80,11 +79,10 @@ namespace FenreVel.BAL
         /// </summary>
         public async Task<string> GetFileS3Async(string bucketName, string keyName)
         {
-            IAmazonS3 client;
             RegionEndpoint bucketRegion = RegionEndpoint.APSouth1;
             var key = _Configuration.GetValue<string>("AWS:AccessKey");
             var secret = _Configuration.GetValue<string>("AWS:SecretKey");
-            client = new AmazonS3Client(key, secret, bucketRegion);
+            using IAmazonS3 client = new AmazonS3Client(key, secret, bucketRegion);
 
             GetObjectRequest objectRequest = new GetObjectRequest();
             objectRequest.BucketName = bucketName;
@@ -92,18 +90,17 @@ namespace FenreVel.BAL
 
             // A missing key or bucket surfaces as an AmazonS3Exception to the caller; nothing here
             // catches it.
-            GetObjectResponse response = await client.GetObjectAsync(objectRequest);
-            var reader = new StreamReader(response.ResponseStream);
+            using GetObjectResponse response = await client.GetObjectAsync(objectRequest);
+            using var reader = new StreamReader(response.ResponseStream);
             return reader.ReadToEnd();
         }
 
         public string GeneratePreSignedURL(string bucketName, string objectKey)
         {
-            IAmazonS3 client;
             RegionEndpoint bucketRegion = RegionEndpoint.APSouth1;
             var key = _Configuration.GetValue<string>("AWS:AccessKey");
             var secret = _Configuration.GetValue<string>("AWS:SecretKey");
-            client = new AmazonS3Client(key, secret, bucketRegion);
+            using IAmazonS3 client = new AmazonS3Client(key, secret, bucketRegion);
             // The URL grants GET access for one hour from now in UTC, e.g. issued at 10:00 UTC it
             // stops working at 11:00 UTC.
             GetPreSignedUrlRequest request1 = new GetPreSignedUrlRequest
@@ -277,16 +274,14 @@ namespace FenreVel.BAL
         }
         
         /// <summary>
-        /// Always returns true; errors inside the transaction are rolled back and logged, not
-        /// rethrown.
+        /// Errors inside the transaction are rolled back and logged, and rethrown so the execution
+        /// strategy can retry; false when the work failed.
         /// </summary>
         public async Task<bool> ProcessExpiredSubscription()
         {
             try
             {
-                // Uses local time while other dates here use UTC; the end-date comparison depends
-                // on the server time zone.
-                var today = DateTime.Now;
+                var today = DateTime.UtcNow;
                 ICollection<SubscriptionDtls> subscriptionDtlsList = await _subscriptionDtlsRepository.GetAllByConditionAsync(
             s => s.IsLatest == true
             && s.State != SubscriptionStatus.Deactivated.GetHashCode()
@@ -363,6 +358,7 @@ namespace FenreVel.BAL
                             {
                                 transaction.RollBackTransaction();
                                 _logger.LogError(e, e.Message);
+                                throw;
                             }
                         }
                     });
@@ -371,6 +367,7 @@ namespace FenreVel.BAL
             catch (Exception e)
             {
                 _logger.LogError(e, e.Message);
+                return false;
             }
             return true;
         }

@@ -65,9 +65,9 @@ namespace FenreVel.BAL
                 //get the subscription to which the patient is associated with
                 UserProfile patientProfile = await _userProfileRepo.GetSingleAysnc(p => p.UserId == dailyLogModel.PatientId);
                 SubscriptionDtls subscriptionDtl = await _subscriptionDtlsRepository.GetSingleAysnc(s => s.PatientId == patientProfile.UserId && s.IsLatest == true);
-                //Get the doctor and educator id of the subscription
-                Guid educatorId = (Guid)subscriptionDtl.EducatorId;
-                Guid doctorId = (Guid)subscriptionDtl.DoctorId;
+                //Get the doctor and educator id of the subscription, if any
+                Guid? educatorId = subscriptionDtl?.EducatorId;
+                Guid? doctorId = subscriptionDtl?.DoctorId;
 
                 //Generate notification if the daily log value exceeds/below the threshold
                 //Compare the blood pressure systolic and diastolic values with threshold
@@ -79,7 +79,7 @@ namespace FenreVel.BAL
                 if (dailyLogModel.LogType== DailyLogType.BloodPressure.GetHashCode())
                 {
                     string InputText = dailyLogModel.Details;
-                    string pattern = "^[0-9]{1,3}/[0-9]{1,3}";
+                    string pattern = "^[0-9]{1,3}/[0-9]{1,3}\\s*$";
                     Match m = System.Text.RegularExpressions.Regex.Match(InputText, pattern, RegexOptions.IgnoreCase);
                     if (m.Success)
                     {
@@ -160,19 +160,25 @@ namespace FenreVel.BAL
                     NotificationDetailsModel notificationDetailsModelForEducator = new NotificationDetailsModel();
                     notificationDetailsModelForEducator.NotificationType = (int)NotificationTypeEnum.HealthStatus;
                     notificationDetailsModelForEducator.NotificationMessage = notification_message;
-                    notificationDetailsModelForEducator.NotifyUser = educatorId;
+                    notificationDetailsModelForEducator.NotifyUser = educatorId.GetValueOrDefault();
                     notificationDetailsModelForEducator.CreatedBy = createduser;
 
-                    await _notificationService.AddUpdateNotification(notificationDetailsModelForEducator);
+                    if (educatorId != null)
+                    {
+                        await _notificationService.AddUpdateNotification(notificationDetailsModelForEducator);
+                    }
 
                     //Build the notification to doctor if the daily value of the patient is exceeded over the threshold
                     NotificationDetailsModel notificationDetailsModelForDoctor = new NotificationDetailsModel();
                     notificationDetailsModelForDoctor.NotificationType = (int)NotificationTypeEnum.HealthStatus;
                     notificationDetailsModelForDoctor.NotificationMessage = notification_message;
-                    notificationDetailsModelForDoctor.NotifyUser = doctorId;
+                    notificationDetailsModelForDoctor.NotifyUser = doctorId.GetValueOrDefault();
                     notificationDetailsModelForDoctor.CreatedBy = createduser;
 
-                    await _notificationService.AddUpdateNotification(notificationDetailsModelForDoctor);
+                    if (doctorId != null)
+                    {
+                        await _notificationService.AddUpdateNotification(notificationDetailsModelForDoctor);
+                    }
                 }
 
                 //add the daily log of the patient

@@ -386,10 +386,9 @@ namespace FenreVel.BAL
                 {
                     visitorMaxLimit = 3;
                 }
-                // Only re-activating an inactive visitor is checked, and only an exact match with
-                // the limit blocks it. For example, with a limit of 3 and 3 active visitors,
-                // activation fails, but with 4 active visitors it passes.
-                if ((visitorLimitCount == visitorMaxLimit) && _userStatusModel.IsActive && !existingUserProf.IsActive)
+                // Only re-activating an inactive visitor is checked, and it fails once the patient
+                // has as many active visitors as the limit, or more.
+                if ((visitorLimitCount >= visitorMaxLimit) && _userStatusModel.IsActive && !existingUserProf.IsActive)
                 {
                     throw new Exception("Maximum number of Visitors Exceeded for Patient So failed to update");
                 }

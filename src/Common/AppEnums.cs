@@ -176,7 +176,7 @@ namespace FenreVel.Common
         Renewed = 55,
         Deactivated = 56,
         Processing = 57,
-        ProcessingRenewed = 58
+        ProcessingRenewed = 62
     }
 
 

@@ -268,14 +268,13 @@ namespace FenreVel.Mapper
                        opts => { opts.MapFrom(source => Enum.Parse(typeof(PatientStatus), source.CriticalityStatus.ToString()).ToString()); })
             ;
 
-            // CreatedOn and ModifiedOn are both read from the incoming CreatedOn text, so the
-            // model's ModifiedOn text plays no part in this map. An empty or malformed CreatedOn
-            // throws here.
+            // CreatedOn and ModifiedOn are read from their own texts; an empty ModifiedOn stays
+            // null. An empty or malformed CreatedOn throws here.
             CreateMap<PatientDietPlanModel, PatientDietPlan>()
                 .ForMember(destination => destination.CreatedOn,
                        opts => { opts.MapFrom(source => DateTime.ParseExact(source.CreatedOn, "dd-MM-yyyy", CultureInfo.InvariantCulture)); })
                 .ForMember(destination => destination.ModifiedOn,
-                       opts => { opts.MapFrom(source => DateTime.ParseExact(source.CreatedOn, "dd-MM-yyyy", CultureInfo.InvariantCulture)); })
+                       opts => { opts.MapFrom(source => string.IsNullOrEmpty(source.ModifiedOn) ? (DateTime?)null : DateTime.ParseExact(source.ModifiedOn, "dd-MM-yyyy", CultureInfo.InvariantCulture)); })
             ;
 
             // ModifiedOn is nullable on the entity. A missing value becomes an empty string rather

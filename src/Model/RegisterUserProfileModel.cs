@@ -86,9 +86,8 @@ namespace FenreVel.Model
                 {
                     strFullAddress = strFullAddress + ", State-" + State;
                 }
-                // An int's ToString is never empty, so this branch always runs and a PinCode of 0
-                // appears as "PinCode-0".
-                if (!string.IsNullOrEmpty(PinCode.ToString()))
+                // A PinCode of 0 is not set and is left out.
+                if (PinCode != 0)
                 {
                     strFullAddress = strFullAddress + ", PinCode-" + PinCode.ToString();
                 }

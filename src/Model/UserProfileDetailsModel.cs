@@ -28,11 +28,7 @@ namespace FenreVel.Model
 
        
         public String Email { get; set; }
-        /// <summary>
-        /// PhoneNo is an int here but a string in the other profile models, so values do not pass
-        /// straight across.
-        /// </summary>
-        public int PhoneNo { get; set; }
+        public String PhoneNo { get; set; }
         /// <summary>
         /// Non-nullable, so a missing date binds as DateTime.MinValue.
         /// </summary>

@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 namespace FenreVel.TimerServices
 {
     /// <summary>
-    /// Pushes pending notifications through the singleton hub on a fixed interval set by
+    /// Pushes pending notifications through the notification hub on a fixed interval set by
     /// System:Notification_Scheduler_Interval_in_Second. A zero or negative value falls back to 300
     /// seconds.
     /// </summary>
@@ -20,6 +20,7 @@ namespace FenreVel.TimerServices
     {
         private readonly ILogger<Notificationscheduler> _logger;
         private Timer _timer;
+        private readonly IServiceScope _scope;
         private EvmebexNotificationHub _evmebexNotificationHub;
         private readonly Task _completedTask = Task.CompletedTask;
         private readonly INotificationService _notificationService;
@@ -36,7 +37,8 @@ namespace FenreVel.TimerServices
             Notification_Scheduler_Interval_in_Second = double.Parse(_Configuration.GetValue<string>("System:Notification_Scheduler_Interval_in_Second"));
             // The service is resolved once from a scope created here, so the same instance serves
             // every tick.
-            _notificationService = factory.CreateScope().ServiceProvider.GetRequiredService<INotificationService>();
+            _scope = factory.CreateScope();
+            _notificationService = _scope.ServiceProvider.GetRequiredService<INotificationService>();
         }
 
         public Task StartAsync(CancellationToken stoppingToken)
@@ -89,6 +91,7 @@ namespace FenreVel.TimerServices
                 await timer.DisposeAsync();
             }
             _timer = null;
+            _scope.Dispose();
         }
     }
 }

@@ -18,6 +18,7 @@ namespace FenreVel.TimerServices
     {
         private readonly ILogger<PaymentReconcilationScheduler> _logger;
         private Timer _timer;
+        private readonly IServiceScope _scope;
         private readonly Task _completedTask = Task.CompletedTask;
         private readonly IConfiguration _Configuration;
         private readonly IAuthService _authService;
@@ -31,7 +32,8 @@ namespace FenreVel.TimerServices
             // fails.
             PaymentsReconcilation_Scheduler_Interval_in_Second = double.Parse(_Configuration.GetValue<string>("System:PaymentsReconcilation_Scheduler_Interval_in_Second"));
             // The auth service is resolved once from a scope created here and reused on every run.
-            _authService = factory.CreateScope().ServiceProvider.GetRequiredService<IAuthService>();
+            _scope = factory.CreateScope();
+            _authService = _scope.ServiceProvider.GetRequiredService<IAuthService>();
         }
         public async ValueTask DisposeAsync()
         {
@@ -40,6 +42,7 @@ namespace FenreVel.TimerServices
                 await timer.DisposeAsync();
             }
             _timer = null;
+            _scope.Dispose();
         }
 
         /// <summary>
@@ -84,7 +87,7 @@ namespace FenreVel.TimerServices
 
             // The due time is the gap from now to that start. After it, the timer repeats every
             // interval.
-            _timer = new Timer(PaymentReconcilation, null, _PaymentReconcilationStart - DateTime.Now, TimeSpan.FromSeconds(interval));
+            _timer = new Timer(PaymentReconcilation, null, _PaymentReconcilationStart - DateTime.UtcNow, TimeSpan.FromSeconds(interval));
             return _completedTask;
         }
 

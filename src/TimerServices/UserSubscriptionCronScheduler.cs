@@ -18,6 +18,7 @@ namespace FenreVel.TimerServices
     {
         private readonly ILogger<UserSubscriptionCronScheduler> _logger;
         private Timer _timer;
+        private readonly IServiceScope _scope;
         private EvmebexNotificationHub _evmebexNotificationHub;
         private readonly IConfiguration _Configuration;
         private readonly IEvmebexUtilityService _evmebexUtilityService;
@@ -34,9 +35,10 @@ namespace FenreVel.TimerServices
             // Parsed once at construction. A missing or non-numeric value throws here, before the
             // try block in StartAsync can apply its fallback.
             UserSubscription_Scheduler_Interval_in_Second = Double.Parse(_Configuration.GetValue<string>("System:UserSubscription_Scheduler_Interval_in_Second"));
-            // The scope is never disposed. The one resolved instance is reused on every tick for
-            // the life of this service.
-            _evmebexUtilityService = factory.CreateScope().ServiceProvider.GetRequiredService<IEvmebexUtilityService>();
+            // The one resolved instance is reused on every tick for the life of this service, and
+            // its scope is disposed with the service.
+            _scope = factory.CreateScope();
+            _evmebexUtilityService = _scope.ServiceProvider.GetRequiredService<IEvmebexUtilityService>();
         }
 
         public async ValueTask DisposeAsync()
@@ -49,6 +51,7 @@ namespace FenreVel.TimerServices
             }
 
             _timer = null;
+            _scope.Dispose();
         }
 
         /// <summary>
@@ -125,7 +128,7 @@ namespace FenreVel.TimerServices
 
             // delegating the function which will execute at every interval of timer 
             // here function name is MaintainUserSubscription
-            _timer = new Timer(MaintainUserSubscription, null, StartOn - DateTime.Now, TimeSpan.FromSeconds(interval));
+            _timer = new Timer(MaintainUserSubscription, null, StartOn - DateTime.UtcNow, TimeSpan.FromSeconds(interval));
             return _completedTask;
         }
 

@@ -43,14 +43,17 @@ namespace FenreVel.Tests
             var type = await _api.Get("api/AppMData/v1/GetCodeTypeById/3", token);
             var values = await _api.Get("api/AppMData/v1/GetCodeValues", token);
             var value = await _api.Get("api/AppMData/v1/GetCodeValueById/9", token);
+            var visitorType = await _api.Get("api/AppMData/v1/GetCodeValueById/" + (int)UserTypeEnum.Visitor, token);
             var ofType = await _api.Get("api/AppMData/v1/GetCodeValueByCodeTypeId/13", token);
             var settings = await _api.Get("api/AppMData/v1/GetAppGlobalSettings", token);
             var setting = await _api.Get("api/AppMData/v1/GetAppGlobalSettingsById/10", token);
 
             Assert.Equal(13, types.Result.Count());
             Assert.Equal("Genders", (string)type.Result["codeTypeDesc"]);
-            Assert.Equal(58, values.Result.Count());
+            Assert.Equal(59, values.Result.Count());
             Assert.Equal("Male", (string)value.Result["codeValueDesc"]);
+            Assert.Equal("Visitor", (string)visitorType.Result["codeValueDesc"]);
+            Assert.Equal((int)CodeType.UserTypes, (int)visitorType.Result["codeTypeId"]);
             Assert.Equal(Enum.GetNames(typeof(SubscriptionStatus)), ofType.Result.Select(v => (string)v["codeValueDesc"]));
             Assert.Equal(10, settings.Result.Count());
             Assert.Equal("3", (string)setting.Result["entityValue"]);

@@ -58,6 +58,19 @@ namespace FenreVel.Tests
             string message = string.Format(NotificationMessages.Patient_DailyLog_Exceed_Notification, "BloodPressure", patient.Email);
             var notified = _api.Db(db => db.NotificationDetails.Where(n => n.NotificationMessage == message).Select(n => n.NotifyUser).ToList());
             Assert.Equal(new[] { patient.Id, educator.Id, ApiFixture.DoctorId }.OrderBy(g => g), notified.OrderBy(g => g));
+
+            var unsubscribed = await _api.NewPatient(educator);
+            _api.Db(db =>
+            {
+                db.SubscriptionDtls.Single(s => s.SubsCode == unsubscribed.SubsCode).IsLatest = false;
+                return db.SaveChanges();
+            });
+            await _api.DailyLog(unsubscribed, (int)DailyLogType.BloodPressure, "80/120");
+            await _api.DailyLog(unsubscribed, (int)DailyLogType.BloodPressure, "80/150");
+            Assert.Equal(2, _api.Db(db => db.PatientDailyLog.Count(l => l.PatientId == unsubscribed.Id)));
+            string unsubscribedMessage = string.Format(NotificationMessages.Patient_DailyLog_Exceed_Notification, "BloodPressure", unsubscribed.Email);
+            var notifiedUnsubscribed = _api.Db(db => db.NotificationDetails.Where(n => n.NotificationMessage == unsubscribedMessage).Select(n => n.NotifyUser).ToList());
+            Assert.Equal(new[] { unsubscribed.Id }, notifiedUnsubscribed);
         }
 
         [Fact]
@@ -143,7 +156,8 @@ namespace FenreVel.Tests
             var educator = await _api.NewEducator();
             var patient = await _api.NewPatient(educator);
 
-            var created = await _api.Post("api/Patient/v1/DietPlan", new { PatientId = patient.Id, DietPlan = "{\"breakfast\":\"oats\"}", CreatedOn = "14-12-2026" }, educator.Token);
+            var created = await _api.Post("api/Patient/v1/DietPlan", new { PatientId = patient.Id, DietPlan = "{\"breakfast\":\"oats\"}", CreatedOn = "14-12-2026", ModifiedOn = "15-12-2026" }, educator.Token);
+            var modifiedOn = _api.Db(db => db.PatientDietPlans.Single(p => p.PatientId == patient.Id).ModifiedOn);
             var listed = await _api.Get("api/Patient/v1/getDietPlan/" + patient.Id, patient.Token);
             var otherPatient = await _api.NewPatient(educator);
             var refused = await _api.Get("api/Patient/v1/getDietPlan/" + patient.Id, otherPatient.Token);
@@ -151,6 +165,7 @@ namespace FenreVel.Tests
             var unknown = await _api.Get("api/Patient/v1/toggleDietPlan/" + Guid.NewGuid(), educator.Token);
             var afterToggle = await _api.Get("api/Patient/v1/getDietPlan/" + patient.Id, patient.Token);
 
+            Assert.Equal(new DateTime(2026, 12, 15), modifiedOn);
             Assert.Equal("{\"breakfast\":\"oats\"}", (string)listed.Result.Single()["dietPlan"]);
             Assert.Equal(ErrorMessages.Unauthorized_Acess, refused.Error);
             Assert.True((bool)toggled.Result);

@@ -25,13 +25,12 @@ namespace FenreVel.DAL.Projections
         public String State { get; set; }
         public String Country { get; set; }
         /// <summary>
-        /// PinCode and PhoneNo are 32-bit ints, so leading zeros are lost and values above
-        /// 2147483647 do not fit.
+        /// PinCode is a 32-bit int, so leading zeros are lost.
         /// </summary>
         public Int32 PinCode { get; set; }
 
         public String Email { get; set; }
-        public Int32 PhoneNo { get; set; }
+        public String PhoneNo { get; set; }
 
         public DateTime DOB { get; set; }
         public Int32 Gender { get; set; }
