@@ -14,31 +14,31 @@ namespace FenreVel
         /// </summary>
         public static IEdmModel GetEntityDataModel()
         {
-            var scEdmBuilder = new Microsoft.AspNet.OData.Builder.ODataConventionModelBuilder();
+            var edmBuilder = new Microsoft.AspNet.OData.Builder.ODataConventionModelBuilder();
             // The Guid parameter becomes part of the call, e.g. GetDailyLog(patientId=...).
-            scEdmBuilder.Function("GetDailyLog").Returns<PatientDailyLogOdataModel>().Parameter<Guid>("patientId");
-            scEdmBuilder.Function("GetSubscriptions").Returns<SubscriptionDtlsModel>();
-            scEdmBuilder.Function("GetAllNotifications").Returns<NotificationDetailsModel>();
-            scEdmBuilder.Function("PatientList").Returns<PatientModel>();
-            scEdmBuilder.Function("GetEducatorList").Returns<EducatorModel>();
-            scEdmBuilder.Function("GetVisitorsList").Returns<VisitorReturnModel>();
-            scEdmBuilder.Function("GetLabReport").Returns<PatientLabReportOdataModel>().Parameter<Guid>("patientId");
-            scEdmBuilder.Function("GetChatHistory").Returns<ChatMessageModel>().Parameter<string>("groupName");
-            scEdmBuilder.Function("GetSubscriptionReport").Returns<Model.Report.SubscriptionRprtModel>();
-            scEdmBuilder.Function("GetCaseHistoryReport").Returns<Model.Report.CaseHistoryReportModel>();
-            scEdmBuilder.Function("GetPatientDailyLogReport").Returns<Model.Report.PatientDailyLogReportWithDetailModel>();
-            scEdmBuilder.Function("GetPatientLabReport").Returns<Model.Report.PatientLabRepReportWithDetailModel>();
-            scEdmBuilder.Function("EducatorWisePatient").Returns<Model.Report.EducatorWisePatientCount>();
-            scEdmBuilder.Function("DiseaseTypeWisePatientCount").Returns<Model.Report.DiseaseTypeWisePatientCount>();
-            scEdmBuilder.Function("GetDashboardReport").Returns<DashboardReportProjection>();
+            edmBuilder.Function("GetDailyLog").Returns<PatientDailyLogOdataModel>().Parameter<Guid>("patientId");
+            edmBuilder.Function("GetSubscriptions").Returns<SubscriptionDtlsModel>();
+            edmBuilder.Function("GetAllNotifications").Returns<NotificationDetailsModel>();
+            edmBuilder.Function("PatientList").Returns<PatientModel>();
+            edmBuilder.Function("GetEducatorList").Returns<EducatorModel>();
+            edmBuilder.Function("GetVisitorsList").Returns<VisitorReturnModel>();
+            edmBuilder.Function("GetLabReport").Returns<PatientLabReportOdataModel>().Parameter<Guid>("patientId");
+            edmBuilder.Function("GetChatHistory").Returns<ChatMessageModel>().Parameter<string>("groupName");
+            edmBuilder.Function("GetSubscriptionReport").Returns<Model.Report.SubscriptionRprtModel>();
+            edmBuilder.Function("GetCaseHistoryReport").Returns<Model.Report.CaseHistoryReportModel>();
+            edmBuilder.Function("GetPatientDailyLogReport").Returns<Model.Report.PatientDailyLogReportWithDetailModel>();
+            edmBuilder.Function("GetPatientLabReport").Returns<Model.Report.PatientLabRepReportWithDetailModel>();
+            edmBuilder.Function("EducatorWisePatient").Returns<Model.Report.EducatorWisePatientCount>();
+            edmBuilder.Function("DiseaseTypeWisePatientCount").Returns<Model.Report.DiseaseTypeWisePatientCount>();
+            edmBuilder.Function("GetDashboardReport").Returns<DashboardReportProjection>();
             // This function takes three parameters, so its builder is kept in a variable. The
             // dates arrive as strings, not DateTime values.
-            var criticalityTrendFunction = scEdmBuilder.Function("GetPatientCriticalityTrend");
+            var criticalityTrendFunction = edmBuilder.Function("GetPatientCriticalityTrend");
             criticalityTrendFunction.Returns<PatientCriticalityTrendProjection>();
             criticalityTrendFunction.Parameter<Guid>("PatientId");
             criticalityTrendFunction.Parameter<string>("FromDate");
             criticalityTrendFunction.Parameter<string>("ToDate");
-            return scEdmBuilder.GetEdmModel();
+            return edmBuilder.GetEdmModel();
         }
     }
 }

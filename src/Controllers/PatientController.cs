@@ -195,17 +195,17 @@ namespace FenreVel.Controllers
         /// <summary>
         /// Creates a lab-report.
         /// </summary>
-        /// <param name="dailyLogModel"></param>
+        /// <param name="labReportModel"></param>
         /// <returns></returns>
         [Authorize("Admin,User,Assistant")]
         [HttpPost("v1/LabReport")]
-        public ServiceResponse<Guid?> LabReport([FromBody] PatientLabReportModel dailyLogModel)
+        public ServiceResponse<Guid?> LabReport([FromBody] PatientLabReportModel labReportModel)
         {
             ServiceResponse<Guid?> serviceResponse = new ServiceResponse<Guid?>();
             Guid currentUser = Guid.Parse(GetClaimByClaimType(ClaimType.UserId));
             try
             {
-                Guid? PatientLabReportId = _patientDailyLogService.RegisterLabReport(dailyLogModel, currentUser);
+                Guid? PatientLabReportId = _patientDailyLogService.RegisterLabReport(labReportModel, currentUser);
                 serviceResponse.result = PatientLabReportId;
                 if (PatientLabReportId != null)
                 {
@@ -240,9 +240,9 @@ namespace FenreVel.Controllers
             try
             {
                 patientDietPlanModel.CreatedBy = currentUser;
-                Guid? PatientDailyId = _patientDietPlanService.RegisterDietPlan(patientDietPlanModel);
-                serviceResponse.result = PatientDailyId;
-                if (PatientDailyId != null)
+                Guid? dietPlanId = _patientDietPlanService.RegisterDietPlan(patientDietPlanModel);
+                serviceResponse.result = dietPlanId;
+                if (dietPlanId != null)
                 {
                     serviceResponse.apiResponseStatus = APIResponseStatus.Success;
                 }
@@ -269,9 +269,9 @@ namespace FenreVel.Controllers
             Guid currentUser = Guid.Parse(GetClaimByClaimType(ClaimType.UserId));
             try
             {
-                bool PatientDailyId = _patientDietPlanService.ActiveToggleDietPlan(dietPlanId, currentUser);
-                serviceResponse.result = PatientDailyId;
-                if (PatientDailyId)
+                bool isToggled = _patientDietPlanService.ActiveToggleDietPlan(dietPlanId, currentUser);
+                serviceResponse.result = isToggled;
+                if (isToggled)
                 {
                     serviceResponse.apiResponseStatus = APIResponseStatus.Success;
                 }
@@ -304,9 +304,9 @@ namespace FenreVel.Controllers
                     serviceResponse.apiResponseStatus = APIResponseStatus.Error;
                     return serviceResponse;
                 }
-                List<PatientDietPlanModel> dailLog = await _patientDietPlanService.GetDietPlan(patientId);
+                List<PatientDietPlanModel> dietPlans = await _patientDietPlanService.GetDietPlan(patientId);
                 serviceResponse.apiResponseStatus = APIResponseStatus.Success;
-                serviceResponse.result = dailLog;
+                serviceResponse.result = dietPlans;
             }
             catch (Exception ex)
             {

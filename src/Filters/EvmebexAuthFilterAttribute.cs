@@ -18,7 +18,7 @@ namespace FenreVel.Filters
 
         public EvmebexAuthFilterAttribute(string roles)
         {
-            // Splitting "" gives one empty entry, which line 98 treats as "any signed-in user".
+            // Splitting "" gives one empty entry, which OnAuthorization treats as "any signed-in user".
             _roles = roles.Split(',');
         }
 
@@ -30,10 +30,10 @@ namespace FenreVel.Filters
                 AuthClaimModel userclaimmodel=(AuthClaimModel)context.HttpContext.Items["userclaimmodel"];
                 // First() throws when the user has no "Role" claim; only that first role is
                 // checked.
-                var ClaimData= userclaimmodel.claims.Where(c=>c.Type=="Role").Select(v=>v.Value).First().ToString();
+                var userRole= userclaimmodel.claims.Where(c=>c.Type=="Role").Select(v=>v.Value).First();
                 
                 // Role names are compared exactly, so "A, B" yields " B" and will not match "B".
-                if (!(_roles.Length==1 && String.IsNullOrEmpty(_roles[0])) && !_roles.Contains(ClaimData))
+                if (!(_roles.Length==1 && String.IsNullOrEmpty(_roles[0])) && !_roles.Contains(userRole))
                 {
                     context.Result = new JsonResult(new ApiResponse<string>("Unauthorized Acess"))
                     {

@@ -18,9 +18,9 @@ namespace FenreVel.Middlewares
     {
         private readonly RequestDelegate _next;
         private readonly IConfiguration _Configuration;
-        private readonly ILogger<AuthTokenMiddleware> _logger;
+        private readonly ILogger<ResponseIntercepter> _logger;
 
-        public ResponseIntercepter(RequestDelegate next, ILogger<AuthTokenMiddleware> logger, IConfiguration Configuration)
+        public ResponseIntercepter(RequestDelegate next, ILogger<ResponseIntercepter> logger, IConfiguration Configuration)
         {
             _next = next;
             _Configuration = Configuration;
@@ -38,9 +38,9 @@ namespace FenreVel.Middlewares
                     var ctx = (HttpContext)state;
                     if (ctx.Items["AccessToken"] != null)
                     {
-                       var writeAt = Convert.ToString(ctx.Items["AccessToken"]);
-                       if (!string.IsNullOrWhiteSpace(writeAt)) {
-                           ctx.Response.Headers.Add("cat", writeAt);
+                       var accessToken = Convert.ToString(ctx.Items["AccessToken"]);
+                       if (!string.IsNullOrWhiteSpace(accessToken)) {
+                           ctx.Response.Headers.Add("cat", accessToken);
                        }
                      }
                      // "crt" is sent only when a claim model exists and the refresh flag is stored

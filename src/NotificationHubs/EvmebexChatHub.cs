@@ -23,7 +23,7 @@ namespace FenreVel.NotificationHubs
         private readonly ITokenHelper _tokenHelper;
         private string bucketName = "";
         private string profileBucketName = "";
-        private readonly Microsoft.Extensions.Configuration.IConfiguration _Configuration;
+        private readonly IConfiguration _Configuration;
         private readonly IMapper _mapper;
 
         public EvmebexChatHub(IServiceProvider provider, IConfiguration Configuration, IMapper mapper)
@@ -95,7 +95,7 @@ namespace FenreVel.NotificationHubs
         public override async Task OnDisconnectedAsync(Exception exception)
         {
             var connectionId = Context.ConnectionId;
-            string userId = _userChatManager.GetUserNameByConnection(connectionId);
+            string userId = _userChatManager.GetUserIdByConnection(connectionId);
             var groupName = _userChatManager.RemoveUserChatConnection(connectionId);
             await Groups.RemoveFromGroupAsync(Context.ConnectionId, groupName);
             var user = _userProfileRepository.GetSingle(p => p.UserId == Guid.Parse(userId));

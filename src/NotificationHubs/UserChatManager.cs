@@ -25,7 +25,7 @@ namespace FenreVel.NotificationHubs
             }
         }
 
-        public string GetUserNameByConnection(string connectionId)
+        public string GetUserIdByConnection(string connectionId)
         {
             string userId = "";
             lock (userConnectionMapLocker)
