@@ -14,10 +14,10 @@ namespace FenreVel.Controllers
     [Route("api/[controller]")]
     public class AppMDataController : BaseController
     {
-        private readonly ILogger<UsersController> _logger;
+        private readonly ILogger<AppMDataController> _logger;
         private readonly IAppMDataService _appMDataService;
 
-        public AppMDataController(ILogger<UsersController> logger, IAppMDataService appMDataService)
+        public AppMDataController(ILogger<AppMDataController> logger, IAppMDataService appMDataService)
         {
             _logger = logger;
             _appMDataService = appMDataService;
@@ -30,9 +30,7 @@ namespace FenreVel.Controllers
             ServiceResponse<List<CodeTypesModel>> serviceResponse = new ServiceResponse<List<CodeTypesModel>>();
             try
             {
-                List<CodeTypesModel> data;
-                data = await _appMDataService.GetCodeTypes();
-                serviceResponse.result = data;
+                serviceResponse.result = await _appMDataService.GetCodeTypes();
                 serviceResponse.apiResponseStatus = APIResponseStatus.Success;
             }
             catch (Exception ex)
@@ -51,9 +49,7 @@ namespace FenreVel.Controllers
             ServiceResponse<CodeTypesModel> serviceResponse = new ServiceResponse<CodeTypesModel>();
             try
             {
-                CodeTypesModel data;
-                data = await _appMDataService.GetCodeTypeById(CodeTypeId);
-                serviceResponse.result = data;
+                serviceResponse.result = await _appMDataService.GetCodeTypeById(CodeTypeId);
                 serviceResponse.apiResponseStatus = APIResponseStatus.Success;
             }
             catch (Exception ex)
@@ -72,9 +68,7 @@ namespace FenreVel.Controllers
             ServiceResponse<List<CodeValuesModel>> serviceResponse = new ServiceResponse<List<CodeValuesModel>>();
             try
             {
-                List<CodeValuesModel> data;
-                data = await _appMDataService.GetCodeValues();
-                serviceResponse.result = data;
+                serviceResponse.result = await _appMDataService.GetCodeValues();
                 serviceResponse.apiResponseStatus = APIResponseStatus.Success;
             }
             catch (Exception ex)
@@ -93,9 +87,7 @@ namespace FenreVel.Controllers
             ServiceResponse<CodeValuesModel> serviceResponse = new ServiceResponse<CodeValuesModel>();
             try
             {
-                CodeValuesModel data;
-                data = await _appMDataService.GetCodeValueById(CodeValueId);
-                serviceResponse.result = data;
+                serviceResponse.result = await _appMDataService.GetCodeValueById(CodeValueId);
                 serviceResponse.apiResponseStatus = APIResponseStatus.Success;
             }
             catch (Exception ex)
@@ -114,9 +106,7 @@ namespace FenreVel.Controllers
             ServiceResponse<List<AppGlobalSettingsModels>> serviceResponse = new ServiceResponse<List<AppGlobalSettingsModels>>();
             try
             {
-                List<AppGlobalSettingsModels> data;
-                data = await _appMDataService.GetAppGlobalSettings();
-                serviceResponse.result = data;
+                serviceResponse.result = await _appMDataService.GetAppGlobalSettings();
                 serviceResponse.apiResponseStatus = APIResponseStatus.Success;
             }
             catch (Exception ex)
@@ -135,9 +125,7 @@ namespace FenreVel.Controllers
             ServiceResponse<AppGlobalSettingsModels> serviceResponse = new ServiceResponse<AppGlobalSettingsModels>();
             try
             {
-                AppGlobalSettingsModels data;
-                data = await _appMDataService.GetAppGlobalSettingsById(AppGlobalSettingsId);
-                serviceResponse.result = data;
+                serviceResponse.result = await _appMDataService.GetAppGlobalSettingsById(AppGlobalSettingsId);
                 serviceResponse.apiResponseStatus = APIResponseStatus.Success;
             }
             catch (Exception ex)
@@ -156,9 +144,7 @@ namespace FenreVel.Controllers
             ServiceResponse<List<CodeValuesModel>> serviceResponse = new ServiceResponse<List<CodeValuesModel>>();
             try
             {
-                List<CodeValuesModel> data;
-                data = await _appMDataService.GetCodeValueByCodeTypeId(CodeTypeId);
-                serviceResponse.result = data;
+                serviceResponse.result = await _appMDataService.GetCodeValueByCodeTypeId(CodeTypeId);
                 serviceResponse.apiResponseStatus = APIResponseStatus.Success;
             }
             catch (Exception ex)

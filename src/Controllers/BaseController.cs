@@ -12,9 +12,7 @@ namespace FenreVel.Controllers
         public string GetClaimByClaimType(ClaimType claimType)
         {
             var userClaimModel = (AuthClaimModel)HttpContext.Items["userclaimmodel"];
-            var claims = userClaimModel.claims;
-            var singleOrDefault = claims.Where(c => c.Type == claimType.ToString()).Select(v => v.Value).First().ToString();
-            return singleOrDefault;
+            return userClaimModel.claims.Where(c => c.Type == claimType.ToString()).Select(v => v.Value).First();
         }
     }
 }

@@ -9,12 +9,8 @@ namespace FenreVel.Controllers
     {
         public string GetClaimByClaimType(ClaimType claimType)
         {
-            string claimValue = string.Empty;
             var userclaim = (AuthClaimModel)HttpContext.Items["userclaimmodel"];
-            var authclaims = userclaim.claims;
-            claimValue = authclaims.Where(c => c.Type == claimType.ToString()).Select(v => v.Value).First().ToString();
-
-            return claimValue;
+            return userclaim.claims.Where(c => c.Type == claimType.ToString()).Select(v => v.Value).First();
         }
     }
 }

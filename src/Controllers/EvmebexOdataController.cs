@@ -1,6 +1,7 @@
 using FenreVel.BAL.IService;
 using FenreVel.Common;
 using FenreVel.DAL.IRepositories;
+using FenreVel.DAL.Projections;
 using FenreVel.Filters;
 using FenreVel.Model;
 using FenreVel.Model.Report;
@@ -91,9 +92,7 @@ namespace FenreVel.Controllers
             {
                 Guid userId = Guid.Parse(GetClaimByClaimType(ClaimType.UserId));
                 var userType = int.Parse(GetClaimByClaimType(ClaimType.UserType));
-                var retVal = _AuthService.getAllSubscription(userType, userId);
-
-                return retVal;
+                return _AuthService.getAllSubscription(userType, userId);
             }
             catch (Exception ex)
             {
@@ -218,8 +217,7 @@ namespace FenreVel.Controllers
         {
             try
             {
-                var retVal =  await _reportService.getCaseHistoryReport();
-                return retVal;
+                return await _reportService.getCaseHistoryReport();
             }
             catch (Exception ex)
             {
@@ -253,8 +251,7 @@ namespace FenreVel.Controllers
         {
             try
             {
-                var retVal =  await _reportService.GetPatientLabReport();
-                return retVal;
+                return await _reportService.GetPatientLabReport();
             }
             catch (Exception ex)
             {
@@ -272,8 +269,7 @@ namespace FenreVel.Controllers
         {
             try
             {
-                var retVal =  await _reportService.EducatorWisePatient();
-                return retVal;
+                return await _reportService.EducatorWisePatient();
             }
             catch (Exception ex)
             {
@@ -295,8 +291,7 @@ namespace FenreVel.Controllers
                 var userType = int.Parse(GetClaimByClaimType(ClaimType.UserType));
                 
                 
-                var retVal = await _reportService.DiseaseTypeWisePatientCount(userType,userId);
-                return retVal;
+                return await _reportService.DiseaseTypeWisePatientCount(userType,userId);
             }
             catch (Exception ex)
             {
@@ -311,7 +306,7 @@ namespace FenreVel.Controllers
         [HttpGet]
         [ODataRoute("GetDashboardReport")]
         [EnableQuery]
-        public IEnumerable<FenreVel.DAL.Projections.DashboardReportProjection>
+        public IEnumerable<DashboardReportProjection>
         GetDashboardReport()
         {
             try
@@ -329,7 +324,7 @@ namespace FenreVel.Controllers
                     }
                 }
                 
-                return retVal.AsEnumerable<FenreVel.DAL.Projections.DashboardReportProjection>();
+                return retVal;
             }           
             catch (Exception ex)
             {
@@ -343,7 +338,7 @@ namespace FenreVel.Controllers
         [HttpGet]
         [ODataRoute("GetPatientCriticalityTrend(PatientId={PatientId}, FromDate={FromDate}, ToDate={ToDate})")]
         [EnableQuery]
-        public IEnumerable<FenreVel.DAL.Projections.PatientCriticalityTrendProjection>
+        public IEnumerable<PatientCriticalityTrendProjection>
        
         GetPatientCriticalityTrend([FromODataUri] Guid PatientId, [FromODataUri] string FromDate , [FromODataUri] string ToDate)
         {
@@ -370,7 +365,7 @@ namespace FenreVel.Controllers
                 var userType = int.Parse(GetClaimByClaimType(ClaimType.UserType));
                 var retVal = _reportService.GetPatientCriticalityTrend(userType, userId,parms);
                 // Null means no access, which is answered with no rows.
-                return (retVal ?? Enumerable.Empty<FenreVel.DAL.Projections.PatientCriticalityTrendProjection>()).AsEnumerable<FenreVel.DAL.Projections.PatientCriticalityTrendProjection>();
+                return retVal ?? Enumerable.Empty<PatientCriticalityTrendProjection>();
             }
             catch (Exception ex)
             {

@@ -36,8 +36,7 @@ namespace FenreVel.Controllers
             try
             {
                 Guid currentUser = Guid.Parse(GetClaimByClaimType(ClaimType.UserId));
-                bool hasUpdated;
-                hasUpdated = await _UserService.UpdateEducatorStatus(_userStatusModel, currentUser);
+                bool hasUpdated = await _UserService.UpdateEducatorStatus(_userStatusModel, currentUser);
                 serviceResponse.result = hasUpdated;
                 serviceResponse.apiResponseStatus = APIResponseStatus.Success;
             }
@@ -126,8 +125,7 @@ namespace FenreVel.Controllers
             try
             {
                 Guid currentUser = Guid.Parse(GetClaimByClaimType(ClaimType.UserId));
-                bool hasUpdated;
-                hasUpdated = await _UserService.UpdatePatientStatus(_userStatusModel, currentUser);
+                bool hasUpdated = await _UserService.UpdatePatientStatus(_userStatusModel, currentUser);
                 serviceResponse.result = hasUpdated;
                 serviceResponse.apiResponseStatus = APIResponseStatus.Success;
             }
@@ -243,14 +241,12 @@ namespace FenreVel.Controllers
         public async Task<ServiceResponse<bool>> UpdateEducatorDetails(EducatorDetailsUpdate detailsUpdate)
         {
             ServiceResponse<bool> serviceResponse = new ServiceResponse<bool>();
-            bool result = false;
 
             try
             {
                 Guid currentUser = Guid.Parse(GetClaimByClaimType(ClaimType.UserId));
                 int userType = int.Parse(GetClaimByClaimType(ClaimType.UserType));
-                result = await _UserService.UpdateEducatorDetails(currentUser, userType, detailsUpdate.UpdateType, detailsUpdate.UpdateInfo);
-                serviceResponse.result = result;
+                serviceResponse.result = await _UserService.UpdateEducatorDetails(currentUser, userType, detailsUpdate.UpdateType, detailsUpdate.UpdateInfo);
                 serviceResponse.apiResponseStatus = APIResponseStatus.Success;
             }
             catch (Exception e)
@@ -268,13 +264,11 @@ namespace FenreVel.Controllers
         public async Task<ServiceResponse<bool>> UpdateUserProfile(UpdateUserProfileModel userProfileModel)
         {
             ServiceResponse<bool> serviceResponse = new ServiceResponse<bool>();
-            bool result = false;
 
             try
             {
                 Guid currentUser = Guid.Parse(GetClaimByClaimType(ClaimType.UserId));
-                result = await _UserService.UpdateUserProfile(userProfileModel, currentUser);
-                serviceResponse.result = result;
+                serviceResponse.result = await _UserService.UpdateUserProfile(userProfileModel, currentUser);
                 serviceResponse.apiResponseStatus = APIResponseStatus.Success;
             }
             catch (Exception e)
@@ -366,8 +360,7 @@ namespace FenreVel.Controllers
 
             try
             {
-                string dailLog = await _UserService.GetTermsAndCondition();
-                serviceResponse.result = dailLog;
+                serviceResponse.result = await _UserService.GetTermsAndCondition();
                 serviceResponse.apiResponseStatus = APIResponseStatus.Success;
             }
             catch (Exception ex)
