@@ -126,7 +126,7 @@ namespace FenreVel.BAL
                 throw new EvmebexException(ErrorMessages.Error_Duplicate_Email);
             }
             int activeVisitors = _vistorPatientMapRepository.GetAllByCondition(v => v.PatientId == userProfModel.PatientId && v.IsActive == true).Count();
-            if (activeVisitors >= await GetSettingAsync(10, AppConstants.Maximum_Visitor_Count))
+            if (activeVisitors >= await GetSettingAsync(AppConstants.Maximum_Visitor_Count, 10))
             {
                 throw new EvmebexException(ErrorMessages.Max_Visitor_Exceeded);
             }

@@ -13,8 +13,8 @@ namespace FenreVel.Common
         public const string Super_Admin_User_GUID = "2ae26d23-2569-4ac4-ad1a-e895e1a05336";
 
         /// <summary>
-        /// Pairs with ErrorMessages.Max_Visitor_Exceeded, which is the per-patient visitor limit
-        /// message.
+        /// Id of the global setting that holds the per-patient visitor limit; exceeding it gives
+        /// ErrorMessages.Max_Visitor_Exceeded.
         /// </summary>
         public const long Maximum_Visitor_Count = 10;
 

@@ -9,7 +9,8 @@ namespace FenreVel.Common
     public static class ErrorMessages
     {
         /// <summary>
-        /// Raised when a patient already has Maximum_Visitor_Count visitors.
+        /// Raised when a patient already has as many visitors as global setting
+        /// Maximum_Visitor_Count allows.
         /// </summary>
         public const string Max_Visitor_Exceeded = "Maximum number of Visitors Exceeded for Patient";
         public const string Error_Update_Max_Visitor_Exceeded = "Maximum number of Visitors Exceeded for Patient So failed to update";

@@ -9,9 +9,9 @@ namespace FenreVel.Common
 
         public static Guid GetImpersonatedDoctorId(Guid UserIdTobeImpersonate)
         {
-            if (UserIdTobeImpersonate == Guid.Parse("2ae26d23-2569-4ac4-ad1a-e895e1a05336"))
+            if (UserIdTobeImpersonate == Guid.Parse(AppConstants.Super_Admin_User_GUID))
             {
-                return Guid.Parse("2b26dbe7-9309-48ca-96c8-7b56ad595bd7");
+                return Guid.Parse(AppConstants.Doctor_User_GUID);
             }
             return UserIdTobeImpersonate;  
         }
