@@ -103,15 +103,14 @@ namespace FenreVel.BAL
             using IAmazonS3 client = new AmazonS3Client(key, secret, bucketRegion);
             // The URL grants GET access for one hour from now in UTC, e.g. issued at 10:00 UTC it
             // stops working at 11:00 UTC.
-            GetPreSignedUrlRequest request1 = new GetPreSignedUrlRequest
+            GetPreSignedUrlRequest request = new GetPreSignedUrlRequest
             {
                 BucketName = bucketName,
                 Key = objectKey,
                 Verb = HttpVerb.GET,
                 Expires = DateTime.UtcNow.AddHours(1)
             };
-            string rvalue = client.GetPreSignedURL(request1);
-            return rvalue;
+            return client.GetPreSignedURL(request);
         }
 
         #endregion Amazon S3
@@ -216,14 +215,14 @@ namespace FenreVel.BAL
         /// </summary>
         public async Task<bool> ProcessRenewalPending()
         {
-            Guid createduser = Guid.Parse("3FEB56B5-989A-4DCC-9CC5-9443625FD14E");
+            Guid createduser = Guid.Parse(AppConstants.System_User_GUID);
             DateTime ctime = DateTime.UtcNow;
             DateTime pendingFrom = DateTime.UtcNow.AddDays(3);
             try
             {
-                // Setting id 3 holds the reminder window in days; an unparsable value falls back
-                // to 7 days.
-                var appGlobal = await _appMDataService.GetAppGlobalSettingsById(3);
+                // Setting Subscription_Due_In_Notification holds the reminder window in days; an
+                // unparsable value falls back to 7 days.
+                var appGlobal = await _appMDataService.GetAppGlobalSettingsById(AppConstants.Subscription_Due_In_Notification);
                 double reminddays = 7;
                 try
                 {
@@ -247,18 +246,17 @@ namespace FenreVel.BAL
                     {
                         //send email
 
-                        var lstr = _Configuration.GetSection("MailBody").GetSection("renewalPending").Value;
+                        var mailTemplate = _Configuration.GetSection("MailBody").GetSection("renewalPending").Value;
                         // The template receives the e-mail twice and an empty third argument, so
                         // it may use placeholders {0} to {2}.
-                        var msgstr = string.Format(lstr, userProfile.Email, userProfile.Email, string.Empty);
+                        var mailBody = string.Format(mailTemplate, userProfile.Email, userProfile.Email, string.Empty);
                         // A failed e-mail is not checked; the in-app notification is still
                         // recorded below.
-                        await SendMailAsync("Evmebex_Renewal of Subscription", msgstr, userProfile.Email);
+                        await SendMailAsync("Evmebex_Renewal of Subscription", mailBody, userProfile.Email);
                         //in app notification renewal pending
-                        string strNotnMesg = string.Format("Renewal of Subscription with code {0} is due by {1}. Please Renew to avail continuous service", subscription.SubsCode, subscription.EndDate);
                         NotificationDetailsModel notification = new NotificationDetailsModel();
                         notification.NotificationType = (int)NotificationTypeEnum.System;
-                        notification.NotificationMessage = strNotnMesg;
+                        notification.NotificationMessage = string.Format(NotificationMessages.Patient_Subscription_Renewal_Due_In, subscription.SubsCode, subscription.EndDate);
                         notification.NotifyUser = userProfile.UserId;
                         notification.CreatedBy = createduser;
                         await _notificationService.AddUpdateNotification(notification);
@@ -286,7 +284,7 @@ namespace FenreVel.BAL
             s => s.IsLatest == true
             && s.State != SubscriptionStatus.Deactivated.GetHashCode()
             && s.EndDate <= today);
-                Guid createduser = Guid.Parse("3FEB56B5-989A-4DCC-9CC5-9443625FD14E");
+                Guid createduser = Guid.Parse(AppConstants.System_User_GUID);
                 DateTime ctime = DateTime.UtcNow;
                 if(subscriptionDtlsList!=null && subscriptionDtlsList.Count > 0)
                 {
@@ -317,25 +315,25 @@ namespace FenreVel.BAL
                                         expirelist.Add(userProfile.UserId);
                                         //make vistor isactive=false
                                         var vistorPatientMaps = _vistorPatientMapRepository.GetAllByCondition(v=> v.PatientId==subscriptionDtls.PatientId).ToList();
-                                        foreach (var VistorPatientMap in vistorPatientMaps)
+                                        foreach (var vistorPatientMap in vistorPatientMaps)
                                         {
-                                            VistorPatientMap.IsActive = false;
-                                            VistorPatientMap.ModifiedBy = createduser;
-                                            VistorPatientMap.ModifiedOn = ctime;
-                                            _vistorPatientMapRepository.Update(VistorPatientMap);
+                                            vistorPatientMap.IsActive = false;
+                                            vistorPatientMap.ModifiedBy = createduser;
+                                            vistorPatientMap.ModifiedOn = ctime;
+                                            _vistorPatientMapRepository.Update(vistorPatientMap);
                                             _vistorPatientMapRepository.SaveChangesManaged();
-                                            var userProfileV = _userProfileRepository.GetSingle(u => u.UserId == VistorPatientMap.VisitorId);
-                                            if (userProfileV != null)
+                                            var visitorProfile = _userProfileRepository.GetSingle(u => u.UserId == vistorPatientMap.VisitorId);
+                                            if (visitorProfile != null)
                                             {
-                                                userProfileV.IsActive = false;
-                                                userProfileV.ModifiedBy = createduser;
-                                                userProfileV.ModifiedOn = ctime;
-                                                _userProfileRepository.Update(userProfileV);
+                                                visitorProfile.IsActive = false;
+                                                visitorProfile.ModifiedBy = createduser;
+                                                visitorProfile.ModifiedOn = ctime;
+                                                _userProfileRepository.Update(visitorProfile);
                                                 _userProfileRepository.SaveChangesManaged();
                                             }
                                             // The visitor id is queued for logout even when its
                                             // profile is missing.
-                                            expirelist.Add(VistorPatientMap.VisitorId);
+                                            expirelist.Add(vistorPatientMap.VisitorId);
                                         }
                                     }
                                     // Clearing IsLatest removes the row from both this query and

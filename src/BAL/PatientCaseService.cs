@@ -17,7 +17,7 @@ namespace FenreVel.BAL
 {
     public class PatientCaseService : BaseService, IPatientCaseService
     {
-        private readonly ILogger<UserService> _logger;
+        private readonly ILogger<PatientCaseService> _logger;
         private readonly IUserProfileRepository _userProfileRepository;
         private readonly IPatientCaseHistoryRepository _patientCaseRepo;
         private readonly IMedicalHistoryRepository _medicalHistoryRepository;
@@ -25,7 +25,7 @@ namespace FenreVel.BAL
         private readonly ISurgeryRepository _surgeryRepository;
         private readonly IMapper _mapper;
 
-        public PatientCaseService(ILogger<UserService> logger, IMapper mapper, 
+        public PatientCaseService(ILogger<PatientCaseService> logger, IMapper mapper, 
             IUserProfileRepository userProfileRepository, IPatientCaseHistoryRepository patientCaseRepo, 
             IMedicalHistoryRepository medicalHistoryRepository, IMedicationsRepository medicationsRepository,
             ISurgeryRepository surgeryRepository)
@@ -91,30 +91,30 @@ namespace FenreVel.BAL
                 {
                     DateTime currentTime = DateTime.UtcNow;
                     Guid createdBy = medicalLog.CreatedBy;
-                    PatientCaseHistory _patientCaseHistory = _patientCaseRepo.GetSingle(p => p.PatientId == medicalLog.PatientId);
-                    if (_patientCaseHistory != null)
+                    PatientCaseHistory patientCaseHistory = _patientCaseRepo.GetSingle(p => p.PatientId == medicalLog.PatientId);
+                    if (patientCaseHistory != null)
                     {
-                        _patientCaseHistory.ModifiedBy = createdBy;
-                        _patientCaseHistory.ModifiedOn = currentTime;
+                        patientCaseHistory.ModifiedBy = createdBy;
+                        patientCaseHistory.ModifiedOn = currentTime;
                         if (medicalLog.DepressionLog != null && medicalLog.DepressionLog != "")
                         {
-                            _patientCaseHistory.DepressionLog = medicalLog.DepressionLog;
+                            patientCaseHistory.DepressionLog = medicalLog.DepressionLog;
                         }
                         if (medicalLog.SmokeLog != null && medicalLog.SmokeLog != "")
                         {
-                            _patientCaseHistory.SmokeLog = medicalLog.SmokeLog;
+                            patientCaseHistory.SmokeLog = medicalLog.SmokeLog;
                         }
                         if (medicalLog.AlcoholLog != null && medicalLog.AlcoholLog != "")
                         {
-                            _patientCaseHistory.AlcoholLog = medicalLog.AlcoholLog;
+                            patientCaseHistory.AlcoholLog = medicalLog.AlcoholLog;
                         }
                         if (medicalLog.ErectileLog != null && medicalLog.ErectileLog != "")
                         {
-                            _patientCaseHistory.ErectileLog = medicalLog.ErectileLog;
+                            patientCaseHistory.ErectileLog = medicalLog.ErectileLog;
                         }
 
                         //Patient Case History
-                        _patientCaseRepo.Update(_patientCaseHistory);
+                        _patientCaseRepo.Update(patientCaseHistory);
                         _patientCaseRepo.SaveChangesManaged();
                     }
                     else
@@ -155,24 +155,24 @@ namespace FenreVel.BAL
                                     patientUserProfile.Gender = medicalLog.Gender;
 
                                     //Patient Case History
-                                    _patientCaseHistory = _mapper.Map<PatientCaseHistoryModel, PatientCaseHistory>(medicalLog);
-                                    _patientCaseHistory.CaseHistoryId = System.Guid.NewGuid();
-                                    _patientCaseHistory.CreatedOn = currentTime;
-                                    _patientCaseHistory.CreatedBy = createdBy;
+                                    patientCaseHistory = _mapper.Map<PatientCaseHistoryModel, PatientCaseHistory>(medicalLog);
+                                    patientCaseHistory.CaseHistoryId = System.Guid.NewGuid();
+                                    patientCaseHistory.CreatedOn = currentTime;
+                                    patientCaseHistory.CreatedBy = createdBy;
                                     var tempFamilyHistoryIds = string.Empty;
                                     foreach(int item in medicalLog.FamilyHistoryIds)
                                     {
                                         tempFamilyHistoryIds += item + ",";
                                     }
                                                    
-                                    _patientCaseHistory.FamilyHistoryIds = tempFamilyHistoryIds;
+                                    patientCaseHistory.FamilyHistoryIds = tempFamilyHistoryIds;
                                     var tempAddictionIds = string.Empty;
                                     foreach (int item in medicalLog.AddictionIds)
                                     {
                                         tempAddictionIds += item + ",";
                                     }
 
-                                    _patientCaseHistory.AddictionIds = tempAddictionIds;
+                                    patientCaseHistory.AddictionIds = tempAddictionIds;
 
                                     await Task.Run(() =>
                                     {
@@ -181,7 +181,7 @@ namespace FenreVel.BAL
                                         _userProfileRepository.Update(patientUserProfile);
                                         _userProfileRepository.SaveChangesManaged();
 
-                                        _patientCaseRepo.Add(_patientCaseHistory);
+                                        _patientCaseRepo.Add(patientCaseHistory);
                                         _patientCaseRepo.SaveChangesManaged();
 
                                         foreach (MedicalHistory item in medicalHistoryList)
@@ -204,7 +204,7 @@ namespace FenreVel.BAL
                                     });
 
                                     dbTransactionManager.CommitTransaction();
-                                    medicalLogId = _patientCaseHistory.CaseHistoryId;
+                                    medicalLogId = patientCaseHistory.CaseHistoryId;
                                 }
                                 catch (Exception e)
                                 {
@@ -218,13 +218,13 @@ namespace FenreVel.BAL
 
 
                     medicalLogShowControl = new MedicalLogReturnModel();
-                    if (_patientCaseHistory != null)
+                    if (patientCaseHistory != null)
                     {
                         medicalLogShowControl.ShowMedicalLogForm = false;
-                        medicalLogShowControl.ShowDepressionForm = _patientCaseHistory.DepressionLog != null ? false : true;
-                        medicalLogShowControl.ShowErectileForm = (_patientCaseHistory.ErectileLog == null && _patientCaseHistory.Gender != ((int)GenderEnum.Female)) ? true : false;
-                        medicalLogShowControl.ShowSmokingForm = (_patientCaseHistory.SmokeLog == null && _patientCaseHistory.DoSmoke) ? true : false;
-                        medicalLogShowControl.ShowAlcoholForm = (_patientCaseHistory.AlcoholLog == null && _patientCaseHistory.DoDrink) ? true : false;
+                        medicalLogShowControl.ShowDepressionForm = patientCaseHistory.DepressionLog == null;
+                        medicalLogShowControl.ShowErectileForm = patientCaseHistory.ErectileLog == null && patientCaseHistory.Gender != (int)GenderEnum.Female;
+                        medicalLogShowControl.ShowSmokingForm = patientCaseHistory.SmokeLog == null && patientCaseHistory.DoSmoke;
+                        medicalLogShowControl.ShowAlcoholForm = patientCaseHistory.AlcoholLog == null && patientCaseHistory.DoDrink;
                     }
                     else
                     {

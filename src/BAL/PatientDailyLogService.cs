@@ -19,7 +19,7 @@ namespace FenreVel.BAL
 {
     public class PatientDailyLogService : BaseService, IPatientDailyLogService
     {
-        private readonly ILogger<UserService> _logger;
+        private readonly ILogger<PatientDailyLogService> _logger;
         private readonly IPatientDailyLogRepository _patientDailyLogRepository;
         private readonly IPatientLabReportRepository _patientLabReportRepository;
         private readonly IEvmebexUtilityService _evmebexUtilityService;
@@ -32,7 +32,7 @@ namespace FenreVel.BAL
         private readonly IConfiguration _Configuration;
         private readonly IMapper _mapper;
 
-        public PatientDailyLogService(ILogger<UserService> logger, IMapper mapper,
+        public PatientDailyLogService(ILogger<PatientDailyLogService> logger, IMapper mapper,
             IPatientDailyLogRepository patientDailyLogRepository, IPatientLabReportRepository patientLabReportRepository,
             IEvmebexUtilityService evmebexUtilityService, ISubscriptionDtlsRepository subscriptionDtlsRepository,
             INotificationService notificationService, IUserProfileRepository userProfileRepo,
@@ -80,7 +80,7 @@ namespace FenreVel.BAL
                 {
                     string InputText = dailyLogModel.Details;
                     string pattern = "^[0-9]{1,3}/[0-9]{1,3}\\s*$";
-                    Match m = System.Text.RegularExpressions.Regex.Match(InputText, pattern, RegexOptions.IgnoreCase);
+                    Match m = Regex.Match(InputText, pattern, RegexOptions.IgnoreCase);
                     if (m.Success)
                     {
                         string[] bp = InputText.Trim().Split('/');
@@ -90,16 +90,16 @@ namespace FenreVel.BAL
                             int systolicValue = int.Parse(bp[1]);
                             int diastolicValue = int.Parse(bp[0]);
 
-                            AppGlobalSettingsModels systolicLowS = await _appMDataService.GetAppGlobalSettingsById(4);
+                            AppGlobalSettingsModels systolicLowS = await _appMDataService.GetAppGlobalSettingsById(AppConstants.BP_Systolic_low);
                             int systolicLow = int.Parse(systolicLowS.EntityValue);
 
-                            AppGlobalSettingsModels systolicHighS = await _appMDataService.GetAppGlobalSettingsById(5);
+                            AppGlobalSettingsModels systolicHighS = await _appMDataService.GetAppGlobalSettingsById(AppConstants.BP_Systolic_High);
                             systolicHigh = int.Parse(systolicHighS.EntityValue);
 
-                            AppGlobalSettingsModels diastolicLowS = await _appMDataService.GetAppGlobalSettingsById(6);
+                            AppGlobalSettingsModels diastolicLowS = await _appMDataService.GetAppGlobalSettingsById(AppConstants.BP_Diastolic_low);
                             diastolicLow = int.Parse(diastolicLowS.EntityValue);
 
-                            AppGlobalSettingsModels diastolicHighS = await _appMDataService.GetAppGlobalSettingsById(7);
+                            AppGlobalSettingsModels diastolicHighS = await _appMDataService.GetAppGlobalSettingsById(AppConstants.BP_Diastolic_High);
                             int diastolicHigh = int.Parse(diastolicHighS.EntityValue);
 
                             if (systolicValue > systolicHigh || diastolicValue > diastolicHigh)
@@ -126,10 +126,10 @@ namespace FenreVel.BAL
                     if (int.TryParse(bloodSugar, out int sugarValue))
                     {
 
-                        AppGlobalSettingsModels sugarLowS = await _appMDataService.GetAppGlobalSettingsById(8);
-                        systolicHigh = int.Parse(sugarLowS.EntityValue);
+                        AppGlobalSettingsModels sugarLowS = await _appMDataService.GetAppGlobalSettingsById(AppConstants.BloodSugar_Low);
+                        int sugarLow = int.Parse(sugarLowS.EntityValue);
 
-                        AppGlobalSettingsModels sugarHighS = await _appMDataService.GetAppGlobalSettingsById(9);
+                        AppGlobalSettingsModels sugarHighS = await _appMDataService.GetAppGlobalSettingsById(AppConstants.BloodSugar_High);
                         int sugarHigh = int.Parse(sugarHighS.EntityValue);
 
                         if (sugarValue > sugarHigh)
@@ -137,7 +137,7 @@ namespace FenreVel.BAL
                             notification_message = $"{DailyLogType.SugarValue.ToString()} Value of Patient {patientProfile.Email} exceeded over threshold value";
                         }
 
-                        if (sugarValue < systolicHigh)
+                        if (sugarValue < sugarLow)
                         {
                             notification_message = $"{DailyLogType.SugarValue.ToString()} Value of Patient {patientProfile.Email} below threshold value";
                         }
@@ -414,20 +414,20 @@ namespace FenreVel.BAL
 
             return serviceResponse;
         }
-        public Guid? RegisterLabReport(PatientLabReportModel dailyLogModel,Guid userId)
+        public Guid? RegisterLabReport(PatientLabReportModel labReportModel,Guid userId)
         {
             Guid? registerLabReportId = null;
-            dailyLogModel.LabReportId = Guid.NewGuid();
-            if (dailyLogModel.PatientId == Guid.Empty)
+            labReportModel.LabReportId = Guid.NewGuid();
+            if (labReportModel.PatientId == Guid.Empty)
             {
-                dailyLogModel.PatientId = userId;
+                labReportModel.PatientId = userId;
             }
-            dailyLogModel.CreatedBy = userId;
-            dailyLogModel.CreatedOn = DateTime.UtcNow;
-            dailyLogModel.LabTestStatusIndicator = (int)Enum.Parse(typeof(SalutationEnum), (dailyLogModel.LabTestStatusIndicator).ToString());
+            labReportModel.CreatedBy = userId;
+            labReportModel.CreatedOn = DateTime.UtcNow;
+            labReportModel.LabTestStatusIndicator = (int)Enum.Parse(typeof(SalutationEnum), (labReportModel.LabTestStatusIndicator).ToString());
             try
             {
-                PatientLabReport patientLabReport = _mapper.Map<PatientLabReportModel, PatientLabReport>(dailyLogModel);
+                PatientLabReport patientLabReport = _mapper.Map<PatientLabReportModel, PatientLabReport>(labReportModel);
                 _patientLabReportRepository.Add(patientLabReport);
                 _patientLabReportRepository.SaveChangesManaged();
              

@@ -15,10 +15,10 @@ namespace FenreVel.BAL
 {
     public class PatientDietPlanService : BaseService, IPatientDietPlanService
     {
-        private ILogger<PatientDietPlanModel> _logger;
+        private ILogger<PatientDietPlanService> _logger;
         private IMapper _mapper;
         private IPatientDietPlanRepository _patientRepository;
-        public PatientDietPlanService(ILogger<PatientDietPlanModel> logger, IMapper mapper,
+        public PatientDietPlanService(ILogger<PatientDietPlanService> logger, IMapper mapper,
             IPatientDietPlanRepository patientRepository)
         {
             _patientRepository = patientRepository;

@@ -1,4 +1,5 @@
 using AutoMapper;
+using FenreVel.Authentication;
 using FenreVel.BAL.IService;
 using FenreVel.Common;
 using FenreVel.DAL.DBContext;
@@ -36,14 +37,14 @@ namespace FenreVel.BAL
         private readonly IUserFeedbackRepository _userFeedbackRepository;
         private readonly INotificationService _notificationService;
         private readonly IConfiguration _configuration;
-        private readonly FenreVel.Authentication.ITokenHelper _tokenHelper;
+        private readonly ITokenHelper _tokenHelper;
         private readonly IAppMDataService _appMDataService;
         private readonly IMapper _mapper;
 
         public UserService(ILogger<UserService> logger, IMapper mapper, IUserProfileRepository userProfileRepository, IPatientCaseHistoryRepository patientCaseRepo,
             IVistorPatientMapRepository vistorPatientMapRepository, IMedicalHistoryRepository medicalHistoryRepository, ISubscriptionDtlsRepository subscriptionDtlsRepository,
             IUserFeedbackRepository userFeedbackRepository, IEvmebexUtilityService evmebexUtilityService, INotificationService notificationService, IConfiguration configuration,
-            Authentication.ITokenHelper tokenHelper, IAppMDataService appMDataService)
+            ITokenHelper tokenHelper, IAppMDataService appMDataService)
         {
             _userProfileRepository = userProfileRepository;
             _patientCaseRepo = patientCaseRepo;
@@ -134,7 +135,7 @@ namespace FenreVel.BAL
                 //Fetching pateints from subscriptionDtls where doctorId = impersonateId or doctorId
                 Guid doctorUserId = EvmebexCommonUtility.GetImpersonatedDoctorId(userId);
 
-                List<PatientModelDoctor> patients1 = new List<PatientModelDoctor>();
+                List<PatientModelDoctor> doctorPatients = new List<PatientModelDoctor>();
 
                 // Only the latest subscription row per patient is used, and rows with no PatientId
                 // are skipped, so each patient is listed once under its current doctor.
@@ -145,48 +146,48 @@ namespace FenreVel.BAL
                     // The profile lookup is repeated once per subscription, so a doctor with N
                     // patients costs about 3N extra queries: patient, educator and medical
                     // history.
-                    PatientModelDoctor obj = new PatientModelDoctor();
+                    PatientModelDoctor patientModel = new PatientModelDoctor();
 
                     //patient Stuff
-                    var up = _userProfileRepository.GetSingle(u => u.UserId == subscription.PatientId);
+                    var patientProfile = _userProfileRepository.GetSingle(u => u.UserId == subscription.PatientId);
                     // If no profile matches PatientId, patient is null and the reads below throw,
                     // so every subscription needs a matching patient profile.
-                    RegisterUserProfileModel patient = _mapper.Map<UserProfile, RegisterUserProfileModel>(up);
+                    RegisterUserProfileModel patient = _mapper.Map<UserProfile, RegisterUserProfileModel>(patientProfile);
 
                     //educator Stuff
-                    var userP = _userProfileRepository.GetSingle(u => u.UserId == subscription.EducatorId);
+                    var educatorProfile = _userProfileRepository.GetSingle(u => u.UserId == subscription.EducatorId);
                     // If EducatorId is null or has no profile, educator is null and the educator
                     // fields below throw, so each listed subscription needs an educator.
-                    RegisterUserProfileModel educator = _mapper.Map<UserProfile, RegisterUserProfileModel>(userP);
+                    RegisterUserProfileModel educator = _mapper.Map<UserProfile, RegisterUserProfileModel>(educatorProfile);
 
                     //diseaseType
-                    int[] dtss = _medicalHistoryRepository.GetAllByCondition(h => h.PatientId == patient.UserId)
+                    int[] diseaseTypes = _medicalHistoryRepository.GetAllByCondition(h => h.PatientId == patient.UserId)
                         .Select(a => a.DiseaseType)
-                        .Cast<int>().ToArray();
+                        .ToArray();
 
-                    obj.SubsCode = subscription.SubsCode;
-                    obj.StatusStr = patient.IsActive == true ? "Active" : "Inactive";
-                    obj.Status = patient.IsActive;
-                    obj.CriticalityStatus = patient.CriticalityStatus;
-                    obj.PatientId = patient.UserId.ToString();
-                    obj.PatientName = patient.FullName;
-                    obj.PatientContact = patient.PhoneNo;
-                    obj.PatientEmail = patient.Email;
+                    patientModel.SubsCode = subscription.SubsCode;
+                    patientModel.StatusStr = patient.IsActive == true ? "Active" : "Inactive";
+                    patientModel.Status = patient.IsActive;
+                    patientModel.CriticalityStatus = patient.CriticalityStatus;
+                    patientModel.PatientId = patient.UserId.ToString();
+                    patientModel.PatientName = patient.FullName;
+                    patientModel.PatientContact = patient.PhoneNo;
+                    patientModel.PatientEmail = patient.Email;
                     // Disease types are returned as a JSON array string. For example, types 1 and
                     // 4 give "[1,4]", and a patient with no history gives "[]".
-                    obj.diseaseType = JsonConvert.SerializeObject(dtss);
-                    obj.EducatorName = educator.FullName;
-                    obj.EducatorContact = educator.PhoneNo;
-                    obj.EducatorEmail = educator.Email;
+                    patientModel.diseaseType = JsonConvert.SerializeObject(diseaseTypes);
+                    patientModel.EducatorName = educator.FullName;
+                    patientModel.EducatorContact = educator.PhoneNo;
+                    patientModel.EducatorEmail = educator.Email;
 
-                    patients1.Add(obj);
+                    doctorPatients.Add(patientModel);
                 }
-                patients = patients1;
+                patients = doctorPatients;
             }
             else if (userType == UserTypeEnum.Educator.GetHashCode())
             { //Fetching pateints from subscriptionDtls where educatorId = userId
 
-                List<PatientModel> patients1 = new List<PatientModel>();
+                List<PatientModel> educatorPatients = new List<PatientModel>();
 
                 // Same as the doctor branch, except it filters on the caller's own id with no
                 // impersonation lookup, and it builds PatientModel rather than PatientModelDoctor.
@@ -194,37 +195,37 @@ namespace FenreVel.BAL
 
                 foreach (var subscription in subscriptions)
                 {
-                    PatientModel obj = new PatientModel();
+                    PatientModel patientModel = new PatientModel();
 
                     //patient Stuff
-                    var up = _userProfileRepository.GetSingle(u => u.UserId == subscription.PatientId);
-                    RegisterUserProfileModel patient = _mapper.Map<UserProfile, RegisterUserProfileModel>(up);
+                    var patientProfile = _userProfileRepository.GetSingle(u => u.UserId == subscription.PatientId);
+                    RegisterUserProfileModel patient = _mapper.Map<UserProfile, RegisterUserProfileModel>(patientProfile);
 
                     //educator Stuff
-                    var userP = _userProfileRepository.GetSingle(u => u.UserId == subscription.EducatorId);
-                    RegisterUserProfileModel educator = _mapper.Map<UserProfile, RegisterUserProfileModel>(userP);
+                    var educatorProfile = _userProfileRepository.GetSingle(u => u.UserId == subscription.EducatorId);
+                    RegisterUserProfileModel educator = _mapper.Map<UserProfile, RegisterUserProfileModel>(educatorProfile);
 
                     //diseaseType
-                    int[] dtss = _medicalHistoryRepository.GetAllByCondition(h => h.PatientId == patient.UserId)
+                    int[] diseaseTypes = _medicalHistoryRepository.GetAllByCondition(h => h.PatientId == patient.UserId)
                         .Select(a => a.DiseaseType)
-                        .Cast<int>().ToArray();
+                        .ToArray();
 
-                    obj.SubsCode = subscription.SubsCode;
-                    obj.StatusStr = patient.IsActive == true ? "Active" : "Inactive";
-                    obj.Status = patient.IsActive;
-                    obj.CriticalityStatus = patient.CriticalityStatus;
-                    obj.PatientId = patient.UserId.ToString();
-                    obj.PatientName = patient.FullName;
-                    obj.PatientContact = patient.PhoneNo;
-                    obj.PatientEmail = patient.Email;
-                    obj.diseaseType = JsonConvert.SerializeObject(dtss);
-                    obj.EducatorName = educator.FullName;
-                    obj.EducatorContact = educator.PhoneNo;
-                    obj.EducatorEmail = educator.Email;
+                    patientModel.SubsCode = subscription.SubsCode;
+                    patientModel.StatusStr = patient.IsActive == true ? "Active" : "Inactive";
+                    patientModel.Status = patient.IsActive;
+                    patientModel.CriticalityStatus = patient.CriticalityStatus;
+                    patientModel.PatientId = patient.UserId.ToString();
+                    patientModel.PatientName = patient.FullName;
+                    patientModel.PatientContact = patient.PhoneNo;
+                    patientModel.PatientEmail = patient.Email;
+                    patientModel.diseaseType = JsonConvert.SerializeObject(diseaseTypes);
+                    patientModel.EducatorName = educator.FullName;
+                    patientModel.EducatorContact = educator.PhoneNo;
+                    patientModel.EducatorEmail = educator.Email;
 
-                    patients1.Add(obj);
+                    educatorPatients.Add(patientModel);
                 }
-                patients = patients1;
+                patients = educatorPatients;
             }
 
 
@@ -276,8 +277,8 @@ namespace FenreVel.BAL
                     {
                         // A latest subscription in any non-Deactivated state blocks the
                         // deactivation, so the educator's patients must be deactivated first.
-                        var ip = patientSubsList.Where(u => u.State != SubscriptionStatus.Deactivated.GetHashCode());
-                        if (ip == null || ip.Count() == 0)
+                        var activeSubsList = patientSubsList.Where(u => u.State != SubscriptionStatus.Deactivated.GetHashCode());
+                        if (activeSubsList == null || activeSubsList.Count() == 0)
                         {
                             IsUpdateAllowed = true;
                         }
@@ -377,9 +378,9 @@ namespace FenreVel.BAL
                 int? visitorMaxLimit = 3;
                 try
                 {
-                    // The limit comes from global setting 10. A missing setting or a non-numeric
-                    // value falls back to 3.
-                    var appGlobalSettingsModel = await _appMDataService.GetAppGlobalSettingsById(10);
+                    // The limit comes from global setting Maximum_Visitor_Count. A missing setting
+                    // or a non-numeric value falls back to 3.
+                    var appGlobalSettingsModel = await _appMDataService.GetAppGlobalSettingsById(AppConstants.Maximum_Visitor_Count);
                     visitorMaxLimit = int.Parse(appGlobalSettingsModel.EntityValue);
                 }
                 catch (Exception)
@@ -472,7 +473,7 @@ namespace FenreVel.BAL
                     {
                         try
                         {
-                            await System.Threading.Tasks.Task.Run(() =>
+                            await Task.Run(() =>
                             {
                                 _userProfileRepository.Update(existingUserProf);
                                 _userProfileRepository.SaveChangesManaged();
@@ -482,14 +483,14 @@ namespace FenreVel.BAL
                             notification_cs.NotificationMessage = notification_message;
                             notification_cs.NotifyUser = existingUserProf.UserId;
                             notification_cs.CreatedBy = modifiedBy;
-                            // Three notifications go out: one to the patient, one to a fixed user
+                            // Three notifications go out: one to the patient, one to the fixed doctor
                             // id, and one to the educator. They are sent before commit, and a
                             // failure in any of them rolls back the status change.
                             await _notificationService.AddUpdateNotification(notification_cs);
                             NotificationDetailsModel notification_csa = new NotificationDetailsModel();
                             notification_csa.NotificationType = NotificationTypeEnum.System.GetHashCode();
                             notification_csa.NotificationMessage = notification_message;
-                            notification_csa.NotifyUser = Guid.Parse("2b26dbe7-9309-48ca-96c8-7b56ad595bd7");
+                            notification_csa.NotifyUser = Guid.Parse(AppConstants.Doctor_User_GUID);
                             notification_csa.CreatedBy = modifiedBy;
                             await _notificationService.AddUpdateNotification(notification_csa);
                             NotificationDetailsModel notification_ed = new NotificationDetailsModel();
@@ -760,34 +761,33 @@ namespace FenreVel.BAL
                 else
                 {
                     // The first Doctor profile found is reported as every non-doctor's doctor. If
-                    // no doctor exists, roots is null and this throws.
-                    var roots = _userProfileRepository.GetSingle(d => d.UserType == UserTypeEnum.Doctor.GetHashCode());
+                    // no doctor exists, rootDoctor is null and this throws.
+                    var rootDoctor = _userProfileRepository.GetSingle(d => d.UserType == UserTypeEnum.Doctor.GetHashCode());
                     // Builds "Salutation First Middle Last", one space between the parts present.
-                    string root_doctor_name = (!string.IsNullOrWhiteSpace(((SalutationEnum)Enum.Parse(typeof(SalutationEnum), roots.Salutation.ToString())).ToString()) ? ((SalutationEnum)Enum.Parse(typeof(SalutationEnum), roots.Salutation.ToString())).ToString() + " " : "") +
-                                      (!string.IsNullOrWhiteSpace(roots.FirstName) ? roots.FirstName + " " : "") +
-                                      (!string.IsNullOrWhiteSpace(roots.MiddleName) ? roots.MiddleName + " " : "") +
-                                      roots.LastName;
-                    string root_doctor_id = roots.UserId.ToString();
+                    string root_doctor_name = (!string.IsNullOrWhiteSpace(Enum.Parse(typeof(SalutationEnum), rootDoctor.Salutation.ToString()).ToString()) ? Enum.Parse(typeof(SalutationEnum), rootDoctor.Salutation.ToString()).ToString() + " " : "") +
+                                      (!string.IsNullOrWhiteSpace(rootDoctor.FirstName) ? rootDoctor.FirstName + " " : "") +
+                                      (!string.IsNullOrWhiteSpace(rootDoctor.MiddleName) ? rootDoctor.MiddleName + " " : "") +
+                                      rootDoctor.LastName;
+                    string root_doctor_id = rootDoctor.UserId.ToString();
                     if (existingUserProf.UserType == UserTypeEnum.Educator.GetHashCode())
                     {
-                        UserProfileEducator returnObje = _mapper.Map<UserProfileEducator>(existingUserProf);
-                        returnObje.DoctorName = root_doctor_name;
-                        returnObje.DoctorUserId = root_doctor_id;
-                        returnObj = returnObje;
+                        UserProfileEducator educatorProfileModel = _mapper.Map<UserProfileEducator>(existingUserProf);
+                        educatorProfileModel.DoctorName = root_doctor_name;
+                        educatorProfileModel.DoctorUserId = root_doctor_id;
+                        returnObj = educatorProfileModel;
                     }
                     else if (existingUserProf.UserType == UserTypeEnum.Patients.GetHashCode())
                     {
-                        var s = _subscriptionDtlsRepository.GetSingle(x => x.PatientId == existingUserProf.UserId && x.IsLatest == true);
+                        var subscription = _subscriptionDtlsRepository.GetSingle(x => x.PatientId == existingUserProf.UserId && x.IsLatest == true);
                         // A patient must have a latest subscription for the profile to load.
                         // Without one, this throws instead of returning partial data.
-                        if (s == null) { throw new Exception("No Active Subscription Found For this User"); }
-                        string educatorId = s.EducatorId.ToString();
+                        if (subscription == null) { throw new Exception("No Active Subscription Found For this User"); }
+                        string educatorId = subscription.EducatorId.ToString();
                         var educator = _userProfileRepository.GetSingle(d => d.UserId == Guid.Parse(educatorId));
-                        string educator_doctor_name = (!string.IsNullOrWhiteSpace(((SalutationEnum)Enum.Parse(typeof(SalutationEnum), educator.Salutation.ToString())).ToString()) ? ((SalutationEnum)Enum.Parse(typeof(SalutationEnum), educator.Salutation.ToString())).ToString() + " " : "") +
+                        string educator_doctor_name = (!string.IsNullOrWhiteSpace(Enum.Parse(typeof(SalutationEnum), educator.Salutation.ToString()).ToString()) ? Enum.Parse(typeof(SalutationEnum), educator.Salutation.ToString()).ToString() + " " : "") +
                                       (!string.IsNullOrWhiteSpace(educator.FirstName) ? educator.FirstName + " " : "") +
                                       (!string.IsNullOrWhiteSpace(educator.MiddleName) ? educator.MiddleName + " " : "") +
                                       educator.LastName;
-                        string educator_id = educator.UserId.ToString();
 
 
                         List<string> visitors = new List<string>();
@@ -797,19 +797,19 @@ namespace FenreVel.BAL
                         foreach (var visitorPatient in visitorPatientList)
                         {
                             var visitor = _userProfileRepository.GetSingle(d => d.UserId == visitorPatient.VisitorId);
-                            visitors.Add((!string.IsNullOrWhiteSpace(((SalutationEnum)Enum.Parse(typeof(SalutationEnum), visitor.Salutation.ToString())).ToString()) ? ((SalutationEnum)Enum.Parse(typeof(SalutationEnum), visitor.Salutation.ToString())).ToString() + " " : "") +
+                            visitors.Add((!string.IsNullOrWhiteSpace(Enum.Parse(typeof(SalutationEnum), visitor.Salutation.ToString()).ToString()) ? Enum.Parse(typeof(SalutationEnum), visitor.Salutation.ToString()).ToString() + " " : "") +
                                       (!string.IsNullOrWhiteSpace(visitor.FirstName) ? visitor.FirstName + " " : "") +
                                       (!string.IsNullOrWhiteSpace(visitor.MiddleName) ? visitor.MiddleName + " " : "") +
                                       visitor.LastName);
                         }
 
-                        UserProfilePatient returnObjp = _mapper.Map<UserProfilePatient>(existingUserProf);
-                        returnObjp.DoctorName = root_doctor_name;
-                        returnObjp.DoctorUserId = root_doctor_id;
-                        returnObjp.EducatorName = educator_doctor_name;
-                        returnObjp.EducatorUserId = educatorId;
-                        returnObjp.Visitors = visitors.ToArray();
-                        returnObj = returnObjp;
+                        UserProfilePatient patientProfileModel = _mapper.Map<UserProfilePatient>(existingUserProf);
+                        patientProfileModel.DoctorName = root_doctor_name;
+                        patientProfileModel.DoctorUserId = root_doctor_id;
+                        patientProfileModel.EducatorName = educator_doctor_name;
+                        patientProfileModel.EducatorUserId = educatorId;
+                        patientProfileModel.Visitors = visitors.ToArray();
+                        returnObj = patientProfileModel;
                     }
                     else
                     {

@@ -32,7 +32,7 @@ namespace FenreVel.BAL.IService
         /// <summary>
         /// Synchronous, unlike RegisterDailyLog. Per the signature, the returned id may be null.
         /// </summary>
-        Guid? RegisterLabReport(PatientLabReportModel dailyLogModel, Guid userId);
+        Guid? RegisterLabReport(PatientLabReportModel labReportModel, Guid userId);
 
     }
 }
