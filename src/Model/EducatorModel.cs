@@ -15,10 +15,7 @@ namespace FenreVel.Model
         {
             get
             {
-                string usrIdMasked = string.Empty;
-                usrIdMasked = "EDU" + UserPublicId.ToString().PadLeft(4, '0');
-
-                return usrIdMasked;
+                return "EDU" + UserPublicId.ToString().PadLeft(4, '0');
             }
             set
             {
@@ -30,8 +27,7 @@ namespace FenreVel.Model
             get
             {
 
-                int salutationIdMasked = ((SalutationEnum)(System.Enum.Parse(typeof(SalutationEnum), this.Salutation.ToString()))).GetHashCode();
-                string titleMasked = ((SalutationEnum)(salutationIdMasked)).ToString();
+                string titleMasked = System.Enum.Parse(typeof(SalutationEnum), this.Salutation.ToString()).ToString();
                 string nameMasked = "";
                 if (!string.IsNullOrEmpty(titleMasked))
                 {

@@ -20,12 +20,12 @@ namespace FenreVel.Model
         {
             get
             {
-                var usrIdMasked = System.Enum.Parse(typeof(UserTypeEnum), UserType.ToString());
-                if (usrIdMasked.Equals(UserTypeEnum.Doctor))
+                var userTypeValue = System.Enum.Parse(typeof(UserTypeEnum), UserType.ToString());
+                if (userTypeValue.Equals(UserTypeEnum.Doctor))
                 {
                     return "DOC" + UserPublicId.ToString().PadLeft(4, '0');
                 }
-                else if (usrIdMasked.Equals(UserTypeEnum.Educator))
+                else if (userTypeValue.Equals(UserTypeEnum.Educator))
                 {
                     return "EDU" + UserPublicId.ToString().PadLeft(4, '0');
                 }

@@ -33,10 +33,7 @@ namespace FenreVel.Model
                 // Enum.Parse throws unless the text is a number or a member name. Because
                 // Salutation.ToString() always gives a number, any int parses, including one that
                 // is not defined in the enum.
-                var vSalValue = Enum.Parse(typeof(SalutationEnum), Salutation.ToString()).GetHashCode();
-                // GetHashCode of an enum returns its underlying value, so this cast gives back the
-                // same numeric salutation.
-                SalutationEnum SalVal = (SalutationEnum)vSalValue;
+                SalutationEnum SalVal = (SalutationEnum)Enum.Parse(typeof(SalutationEnum), Salutation.ToString());
                 string val = "";
                 // An enum's ToString is never empty. For a value that is not defined it returns
                 // the digits, so the salutation part is always present.

@@ -21,12 +21,12 @@ namespace FenreVel.Model
             {
                 // Enum.Parse accepts any numeric string, so a UserType that is not defined still
                 // reaches the USR branch.
-                var retVal = Enum.Parse(typeof(UserTypeEnum), this.UserType.ToString());
-                if (retVal.Equals(UserTypeEnum.Doctor))
+                var userTypeValue = Enum.Parse(typeof(UserTypeEnum), this.UserType.ToString());
+                if (userTypeValue.Equals(UserTypeEnum.Doctor))
                 {
                     return "DOC" + this.UserPublicId.ToString().PadLeft(4, '0');
                 }
-                else if (retVal.Equals(UserTypeEnum.Educator))
+                else if (userTypeValue.Equals(UserTypeEnum.Educator))
                 {
                     return "EDU" + this.UserPublicId.ToString().PadLeft(4, '0');
                 }
@@ -50,8 +50,7 @@ namespace FenreVel.Model
             {
                 // Same construction as RegisterUserProfileModel.FullName. The salutation's enum
                 // name, or its digits when the value is not defined, always comes first.
-                var vSalValue = Enum.Parse(typeof(SalutationEnum), this.Salutation.ToString()).GetHashCode();
-                SalutationEnum SalVal = (SalutationEnum)vSalValue;
+                SalutationEnum SalVal = (SalutationEnum)Enum.Parse(typeof(SalutationEnum), this.Salutation.ToString());
                 string val = "";
                 if (!string.IsNullOrEmpty(SalVal.ToString()))
                 {

@@ -16,8 +16,7 @@ namespace FenreVel.ModelValidators
         {
             try
             {
-                bool isDefined = Enum.IsDefined(enumType, value);
-                return isDefined;
+                return Enum.IsDefined(enumType, value);
             }
             catch
             {

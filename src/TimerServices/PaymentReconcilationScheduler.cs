@@ -83,11 +83,11 @@ namespace FenreVel.TimerServices
             DateTime tommorrow = DateTime.UtcNow.AddDays(1.0);
             // Example: with HH=2, MIN=30, SEC=0 on the 14th, the first run is set for 02:30:00 on
             // the 15th.
-            DateTime _PaymentReconcilationStart = new DateTime(tommorrow.Year,tommorrow.Month, tommorrow.Day, PaymentReconcilationStart_HH, PaymentReconcilationStart_MIN, PaymentReconcilationStart_SEC);
+            DateTime paymentReconcilationStart = new DateTime(tommorrow.Year,tommorrow.Month, tommorrow.Day, PaymentReconcilationStart_HH, PaymentReconcilationStart_MIN, PaymentReconcilationStart_SEC);
 
             // The due time is the gap from now to that start. After it, the timer repeats every
             // interval.
-            _timer = new Timer(PaymentReconcilation, null, _PaymentReconcilationStart - DateTime.UtcNow, TimeSpan.FromSeconds(interval));
+            _timer = new Timer(PaymentReconcilation, null, paymentReconcilationStart - DateTime.UtcNow, TimeSpan.FromSeconds(interval));
             return _completedTask;
         }
 

@@ -119,12 +119,12 @@ namespace FenreVel.TimerServices
             int START_SEC = int.Parse(_Configuration.GetValue<string>("System:UserSubscription_SchedulerStart_SEC"));
 
             // to start second day from now
-            var nd = DateTime.UtcNow.AddDays(1);
+            var nextDay = DateTime.UtcNow.AddDays(1);
 
             // Built from the current UTC date plus one day and the configured time. Hour must be
             // 0–23 and minute and second 0–59, or the constructor throws. For example, 2, 30 and 0
             // give 02:30:00 on that next day.
-            DateTime StartOn = new DateTime(nd.Year, nd.Month, nd.Day, START_HH, START_MIN, START_SEC);
+            DateTime StartOn = new DateTime(nextDay.Year, nextDay.Month, nextDay.Day, START_HH, START_MIN, START_SEC);
 
             // delegating the function which will execute at every interval of timer 
             // here function name is MaintainUserSubscription

@@ -35,7 +35,7 @@ namespace FenreVel.DAL.Projections
             {
                 // Enum.Parse accepts an undefined number and yields that number as text, so a
                 // stored 9 with no matching member shows up as "9" in the name.
-                string salutationStr = ((SalutationEnum)Enum.Parse(typeof(SalutationEnum), Salutation.ToString())).ToString();
+                string salutationStr = Enum.Parse(typeof(SalutationEnum), Salutation.ToString()).ToString();
                 string strName = "";
                 if (!string.IsNullOrEmpty(salutationStr))
                     strName += salutationStr;
@@ -55,7 +55,7 @@ namespace FenreVel.DAL.Projections
             get
             {
                 // Same composition as VisitorName, using the patient's fields.
-                string salutationStr = ((SalutationEnum)Enum.Parse(typeof(SalutationEnum), PatientSalutation.ToString())).ToString();
+                string salutationStr = Enum.Parse(typeof(SalutationEnum), PatientSalutation.ToString()).ToString();
                 string strName = "";
                 if (!string.IsNullOrEmpty(salutationStr))
                     strName += salutationStr;
