@@ -25,9 +25,9 @@ namespace FenreVel.DAL.Repositories.Repositories
             long retVal = 0;
             // Loads every profile into memory before ordering, so the cost grows with the whole
             // table.
-            var objs = await GetAllAsync();
-            if (objs != null && objs.Count > 0)
-                retVal = objs.OrderByDescending(u => u.UserPublicId).First().UserPublicId;
+            var profiles = await GetAllAsync();
+            if (profiles != null && profiles.Count > 0)
+                retVal = profiles.OrderByDescending(u => u.UserPublicId).First().UserPublicId;
             return retVal;
         }
         #endregion
@@ -37,14 +37,14 @@ namespace FenreVel.DAL.Repositories.Repositories
         {
             // Matches UserType against the enum's hash code, which for an enum is its underlying
             // integer value.
-            var t1 = evmebexDbContext.UserProfile.Where(p => p.UserType == UserTypeEnum.Visitor.GetHashCode())
+            var visitorProfiles = evmebexDbContext.UserProfile.Where(p => p.UserType == UserTypeEnum.Visitor.GetHashCode())
                 .Select(p => new { p.UserId, p.Salutation, p.FirstName, p.MiddleName, p.LastName, PhoneNo = p.PhoneNo.Trim(), p.Email, p.IsActive });
 
-            var t2 = evmebexDbContext.VistorPatientMap.Select(q => new { q.PatientId, q.VisitorId });
+            var visitorPatientMaps = evmebexDbContext.VistorPatientMap.Select(q => new { q.PatientId, q.VisitorId });
 
             // An inner join, so a visitor with no mapping is left out and a visitor mapped to
             // several patients appears once per patient.
-            var t3 = t1.Join(t2, v => v.UserId, vp => vp.VisitorId, (v, vp) => new
+            var mappedVisitors = visitorProfiles.Join(visitorPatientMaps, v => v.UserId, vp => vp.VisitorId, (v, vp) => new
             {
                 v.UserId,
                 vp.PatientId,
@@ -59,7 +59,7 @@ namespace FenreVel.DAL.Repositories.Repositories
 
             // Joins back to UserProfile to pick up the patient's name; a mapping whose patient has
             // no profile row is dropped.
-            var t4 = t3.Join(evmebexDbContext.UserProfile,
+            var visitorsWithPatients = mappedVisitors.Join(evmebexDbContext.UserProfile,
                 x => x.PatientId,
                 y => y.UserId,
                 (x, y) => new VisitorModelProjection
@@ -84,7 +84,7 @@ namespace FenreVel.DAL.Repositories.Repositories
 
             // Returned as a deferred query, so it runs each time the result is enumerated and
             // needs the context to still be alive.
-            return t4;
+            return visitorsWithPatients;
         }
 
         #endregion
